@@ -1,0 +1,111 @@
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.Services;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.Framework.UI;
+using BrataRen.CityMerge.Data;
+using UnityEngine.Events;
+
+namespace BrataRen.CityMerge.UI
+{
+    /// <summary>
+    /// Every hard currency converted to soft currency with ratio with current production rate.
+    /// </summary>
+    public class DiamondPanelController : IUIController
+    {
+        private readonly UINavigationController _navigationController;
+        private readonly GameDataContext _context;
+        private DiamondPanelView _panelView;
+
+        private DataProvider _dataProvider;
+        private const float DiamondPrice = 1.1866666f;
+        private const int InitialHardCurrencyValue = 20;
+        private bool _isOpenedBefore;
+        private static DiamondPanelController _instance;
+
+        public DiamondPanelController(UINavigationController navigationController, GameDataContext context)
+        {
+            _navigationController = navigationController;
+            _context = context;
+        }
+
+        public static DiamondPanelController Instance
+        {
+            get { return _instance; }
+        }
+
+        public static DiamondPanelController Create(UINavigationController uiNavigationController,
+            GameDataContext gameDataContext)
+        {
+            return _instance ?? (_instance = new DiamondPanelController(uiNavigationController, gameDataContext));
+        }
+
+        private void OnPanelClose()
+        {
+            _navigationController.CloseView(_panelView.viewId);
+        }
+
+        public void OnViewAppear()
+        {
+        }
+
+        public void OnViewDisappear()
+        {
+        }
+
+        private void Show(double diamonds, int exchangeDiamonds)
+        {
+            var description = string.Format("Diamonds are being removed." +
+                                            "\nYou had <color=#1560e8>{0}</color> diamonds." +
+                                            "\nYou have been rewarded with" +
+                                            "\n<color=#c95200>{1}</color> coins. Happy spending!",
+                diamonds, exchangeDiamonds);
+
+            _context.SetDiamondPopupDescription(description);
+
+            _navigationController.PushView("diamond_panel", false);
+        }
+
+        public void Ready(double currentGoldPerMinuteCurrency)
+        {
+            if (_isOpenedBefore)
+            {
+                return;
+            }
+
+            _dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
+
+            _panelView = _navigationController.GetRegisteredView<DiamondPanelView>("diamond_panel");
+            _navigationController.RegisterController(this, "diamond_panel");
+
+            _panelView.BindOnCloseButton(OnPanelClose);
+
+            var playerHardCurrency = _dataProvider.GetPlayerHardCurrency();
+            var exchangeDiamonds = ExchangeDiamonds(currentGoldPerMinuteCurrency);
+            if (exchangeDiamonds > 0)
+            {
+                Show(playerHardCurrency, exchangeDiamonds);
+            }
+
+            _isOpenedBefore = true;
+        }
+
+        private int ExchangeDiamonds(double currentGoldPerMinuteCurrency)
+        {
+            var ekSoft = 0;
+            var exchangeHardCurrency = _dataProvider.GetPlayerHardCurrency() - InitialHardCurrencyValue;
+
+            if (exchangeHardCurrency > 0)
+            {
+                var exchangedSoftCurrency = (float) exchangeHardCurrency*DiamondPrice*currentGoldPerMinuteCurrency;
+                ekSoft = (int) exchangedSoftCurrency;
+
+                var diamondSoftCurrency = _dataProvider.GetPlayerSoftCurrency(WorldType.First) + ekSoft;
+
+                _dataProvider.SetPlayerSoftCurrency(diamondSoftCurrency, WorldType.First);
+            }
+
+            _dataProvider.SetPlayerHardCurrency(0);
+            return ekSoft;
+        }
+    }
+}

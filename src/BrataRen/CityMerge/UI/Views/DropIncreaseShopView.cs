@@ -1,0 +1,31 @@
+using BrataRen.CityMerge.Audio;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Resource;
+using BrataRen.Framework.UI.Animate;
+using BrataRen.Framework.UI;
+using BrataRen.Framework.UI.Animate.Animator;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BrataRen.CityMerge.UI.Views
+{
+	public class DropIncreaseShopView : UIView
+	{
+        public Button closeButton;
+
+        public Button purchaseButton;
+
+        public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
+        {
+            AudioController.inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(callback);
+        }
+
+        public void BindOnPurchaseButton(UnityEngine.Events.UnityAction callback)
+        {
+            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            purchaseButton.onClick.AddListener(callback);
+        }
+
+    }
+}

@@ -1,0 +1,23 @@
+using BrataRen.CityMerge.Audio;
+using BrataRen.CityMerge.UI;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Analytics;
+using BrataRen.Framework.UI;
+using BrataRen.Framework.UI.Animate;
+using BrataRen.Framework.UI.Animate.Animator;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BrataRen.CityMerge.UI.Views
+{
+	public class InfoPanelView : UIView
+	{
+        public Button closeButton;
+
+        public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
+        {
+            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(callback);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using BrataRen.CityMerge.Audio;
+using BrataRen.CityMerge.UI;
+using BrataRen.Framework.UI;
+using BrataRen.Framework.UI.Animate;
+using BrataRen.Framework.UI.Animate.Animator;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BrataRen.CityMerge.UI.Views
+{
+	public class NewBuildingPanelView : UIView
+	{
+		public Button closeButton;
+
+        public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
+        {
+            closeButton.onClick.AddListener(callback);
+        }
+    }
+}

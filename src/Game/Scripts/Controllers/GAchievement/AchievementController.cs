@@ -1,0 +1,54 @@
+using System.Linq;
+using Game.Scripts.Data.GAchievement;
+
+namespace Game.Scripts.Controllers.GAchievement
+{
+    public class AchievementController
+    {
+        public AchievementController(Data.GAchievement.Achievement achievement, double value, AchievementState state)
+        {
+            Achievement = achievement;
+            Value = value;
+            State = state;
+        }
+
+        public Data.GAchievement.Achievement Achievement { get; private set; }
+
+        public AchievementState State { get; private set; }
+
+        public double Value { get; private set; }
+
+        public virtual bool Process(double value)
+        {
+            if (State == default(AchievementState))
+            {
+                // PROCESS
+                Value += value;
+
+                // PROCESS
+                if (Value >= Achievement.Target)
+                {
+                    Value = Achievement.Target;
+                    NextState();
+                }
+                return true;
+            }
+            return false;
+        }
+
+        public bool NextState()
+        {
+            if (State != AchievementState.Done && !IsHidden())
+            {
+                State += 1;
+                return true;
+            }
+            return false;
+        }
+
+        public bool IsHidden()
+        {
+            return Achievement.Prerequisites.Contains(-1);
+        }
+    }
+}
