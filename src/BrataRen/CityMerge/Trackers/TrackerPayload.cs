@@ -58,7 +58,7 @@ namespace BrataRen.CityMerge.Trackers
             Database.SetBool(REVENUE_CHEATER_KEY, true);
         }
 
-        public static void Send(string eventName, Dictionary<string, string> data)
+        internal static void Send(string eventName, Dictionary<string, string> data)
         {
             var analytics = ServiceLocator.Instance.GetService<AnalyticsService>();
             if (analytics == null)

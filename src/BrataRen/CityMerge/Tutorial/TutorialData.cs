@@ -1,0 +1,25 @@
+/*
+ * The tutorial data: the steps (Data/tutorial) and the cells its crates drop on (Data/tutorial_crates).
+ */
+using System.Collections.Generic;
+
+namespace BrataRen.CityMerge.Tutorial
+{
+    public class TutorialDataRoot
+    {
+        public List<TutorialStepData> tutorialData;
+    }
+
+    public class TutorialStepData
+    {
+        public string id;
+        public string trigger;
+        public string waitFor;
+        public int count;
+    }
+
+    public class TutorialCrates
+    {
+        public List<CityIntVector2> positions;
+    }
+}
