@@ -10,6 +10,7 @@ using System;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
+using UnityEngine;
 
 namespace BrataRen.CityMerge.Controllers
 {
@@ -52,8 +53,12 @@ namespace BrataRen.CityMerge.Controllers
             {
                 if (entity.hasCrate || !entity.hasPartyHouse || !entity.hasView)
                     continue;
+                bool notesShown = entity.view.view.GetComponentInChildren<ParticleSystem>() != null;
+                if (entity.partyHouse.HavingFun == party && notesShown)
+                    continue;
+                if (entity.partyHouse.HavingFun && !party)
+                    entity.view.RemovePartyHouse();
                 entity.partyHouse.HavingFun = party;
-                entity.view.RemovePartyHouse();
                 entity.view.SetPartyHouse(party);
             }
         }
