@@ -4,7 +4,6 @@ using Entitas;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Notifications;
 using BrataRen.CityMerge.Overflow;
-using BrataRen.CityMerge.Systems;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.Tutorial;
 using BrataRen.CityMerge.UI;
@@ -317,7 +316,7 @@ namespace BrataRen.CityMerge.Controllers
             double amount = 0.0;
             if (quitTime > 120f)
             {
-                var buildings = _world.GetAllBuildingEntities();
+                var buildings = _world.GetAllBuildingEntities().ToList();
                 for (int i = 0; i < buildings.Count; ++i)
                 {
                     Entity building = buildings[i];

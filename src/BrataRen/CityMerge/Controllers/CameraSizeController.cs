@@ -1,6 +1,5 @@
 using Entitas;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Systems;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Game.Scripts.Data.GAchievement;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Controls;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Systems;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Pooling;

@@ -5,7 +5,7 @@ namespace Game.Scripts.Controllers.GAchievement
 {
     public class AchievementController
     {
-        public AchievementController(Data.GAchievement.Achievement achievement, double value, AchievementState state)
+        public AchievementController(Data.GAchievement.Achievement achievement, double value = 0, AchievementState state = AchievementState.Active)
         {
             Achievement = achievement;
             Value = value;
