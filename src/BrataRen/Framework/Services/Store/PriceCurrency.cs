@@ -1,0 +1,12 @@
+/*
+ * What a store item is paid with.
+ */
+namespace BrataRen.Framework.Services.Store
+{
+    public enum PriceCurrency
+    {
+        Unknown,
+        Gem,
+        RealMoney
+    }
+}
