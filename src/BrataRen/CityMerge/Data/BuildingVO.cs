@@ -22,7 +22,6 @@ namespace BrataRen.CityMerge
         public string prefabPath;
         [JsonConverter(typeof(StringEnumConverter))]
         public BuildingType buildingType;
-        [JsonConverter(typeof(StringEnumConverter))]
         public WorldType worldType;
         public int level;
         public int expGain;

@@ -19,7 +19,6 @@ namespace BrataRen.CityMerge.Data
         public string prefabPath;
         [JsonConverter(typeof(StringEnumConverter))]
         public BuildingType buildingType;
-        [JsonConverter(typeof(StringEnumConverter))]
         public WorldType worldType;
         public int[] mysteryLevels;
         public int respinCost;

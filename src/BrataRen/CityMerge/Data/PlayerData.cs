@@ -99,7 +99,6 @@ namespace BrataRen.CityMerge.Data
         public CityIntVector2 GridPosition;
         public bool IsCrate;
         public bool IsMysteryBox;
-        [JsonConverter(typeof(StringEnumConverter))]
         public WorldType WorldType;
         public bool HavingFun;
         public bool IsMaxLevel;
