@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.Services;
+using Entitas;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    [Collection("engine")]
+    public class DataTests
+    {
+        readonly DataProvider dataProvider;
+
+        public DataTests()
+        {
+            Fresh.Engine();
+            Pools.sharedInstance.SetAllPools();
+            dataProvider = Boot();
+        }
+
+        static DataProvider Boot()
+        {
+            var provider = new DataProvider();
+            ServiceLocator.Boot(new Dictionary<Type, IProvider> { { typeof(DataProvider), provider } });
+            return provider;
+        }
+
+        [Fact]
+        public void SpendingMoreGoldThanHeldFailsAndKeepsTheBalance()
+        {
+            dataProvider.AddSoftCurrency(100, WorldType.First);
+
+            Assert.False(dataProvider.SpendGold(150, WorldType.First));
+            Assert.Equal(100, dataProvider.GetPlayerSoftCurrency(WorldType.First));
+            Assert.True(dataProvider.SpendGold(60, WorldType.First));
+            Assert.Equal(40, dataProvider.GetPlayerSoftCurrency(WorldType.First));
+        }
+
+        [Fact]
+        public void ExperienceOverAThresholdRaisesTheLevelAndTellsTheOldAndNewLevel()
+        {
+            var changes = new List<(int, int, WorldType)>();
+            dataProvider.PlayerLevelChangeHandler += (oldLevel, level, world) => changes.Add((oldLevel, level, world));
+            int next = dataProvider.GetExperienceRequired(1, WorldType.First);
+
+            dataProvider.GainExperience(next - 1, WorldType.First);
+            Assert.Empty(changes);
+            dataProvider.GainExperience(1, WorldType.First);
+
+            Assert.Equal(new[] { (1, 2, WorldType.First) }, changes);
+            Assert.Equal(2, dataProvider.GetRealPlayerLevel(WorldType.First));
+            Assert.Equal(1, dataProvider.GetRealPlayerLevel(WorldType.Second));
+        }
+
+        [Fact]
+        public void BuildingLevelsGoUpToTheLastThenThereIsNone()
+        {
+            int level = 0;
+            Entity building;
+            while ((building = dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.Second, level + 1)) != null)
+            {
+                Assert.Equal(level + 1, building.building.level);
+                Assert.True(building.hasView && building.hasAnimator && building.hasPartyHouse);
+                level++;
+            }
+
+            Assert.True(level > 0);
+            var last = dataProvider.GetBuildingDataByTypeAndLevel(BuildingType.Residential, WorldType.Second, level);
+            Assert.Equal(1, (int)last.maxMergeMult);
+        }
+
+        [Fact]
+        public void SavedPlayerDataKeepsBuildingsAndCurrencyForAFreshProvider()
+        {
+            var building = dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.First, 1);
+            building.view.entityId = 4;
+            building.ReplaceGrid(building.grid.dimensions, new CityIntVector2(2, 3));
+            var player = dataProvider.GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH);
+            player.AddPlayerBuilding(building);
+            dataProvider.AddSoftCurrency(250, WorldType.First);
+            dataProvider.PersistPlayerData();
+
+            var fresh = Boot();
+            var saved = fresh.GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH).NewWorldData[0].Buildings;
+            Assert.Equal(250, fresh.GetPlayerSoftCurrency(WorldType.First));
+            Assert.Single(saved);
+            Assert.Equal(new CityIntVector2(2, 3), saved[0].GridPosition);
+
+            var restored = fresh.CreateBuildingFromPlayerData(saved[0]);
+            Assert.Equal("residential_1", restored.building.id);
+            Assert.Equal(WorldType.First, restored.world.WorldType);
+        }
+
+        [Fact]
+        public void ACrateEntityCarriesCrateBuildingViewAndWorld()
+        {
+            var inside = dataProvider.GetBuildingDataByTypeAndLevel(BuildingType.Residential, WorldType.Second, 0);
+
+            var crate = dataProvider.GetCrateDataById(DataProvider.CRATE_NORMAL_RESIDENTIAL_SUNSET_ID).CreateEntity(inside, true);
+
+            Assert.True(crate.hasCrate && crate.hasBuilding && crate.hasView && crate.hasWorld);
+            Assert.Same(inside, crate.crate.buildingData);
+            Assert.True(crate.crate.wasPurchased);
+            Assert.Equal(WorldType.Second, crate.world.WorldType);
+            Assert.False(crate.hasMysteryBox);
+            Assert.True(dataProvider.GetCrateDataById(DataProvider.MYSTERY_BOX_SPAWN_ID).CreateEntity(inside, false).hasMysteryBox);
+        }
+    }
+}
