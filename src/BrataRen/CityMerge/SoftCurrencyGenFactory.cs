@@ -13,7 +13,6 @@ using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Services.UserService;
-using BrataRen.CityMerge.Util;
 using static BrataRen.CityMerge.Data.DataKeys.DataKeys;
 namespace BrataRen.CityMerge {
     [CreateAssetMenu]
