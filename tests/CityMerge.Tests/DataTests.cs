@@ -58,18 +58,17 @@ namespace CityMerge.Tests
         [Fact]
         public void BuildingLevelsGoUpToTheLastThenThereIsNone()
         {
-            int level = 0;
-            Entity building;
-            while ((building = dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.Second, level + 1)) != null)
-            {
-                Assert.Equal(level + 1, building.building.level);
-                Assert.True(building.hasView && building.hasAnimator && building.hasPartyHouse);
-                level++;
-            }
+            var last = dataProvider.GetBuildingById(BuildingNames.SUNSET_RESIDENTIAL_0);
+            while ((int)last.maxMergeMult != 1)
+                last = dataProvider.GetBuildingDataByTypeAndLevel(BuildingType.Residential, WorldType.Second, last.level + 1);
 
-            Assert.True(level > 0);
-            var last = dataProvider.GetBuildingDataByTypeAndLevel(BuildingType.Residential, WorldType.Second, level);
-            Assert.Equal(1, (int)last.maxMergeMult);
+            for (int level = 1; level <= last.level; level++)
+            {
+                var building = dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.Second, level);
+                Assert.Equal(level, building.building.level);
+                Assert.True(building.hasView && building.hasAnimator && building.hasPartyHouse);
+            }
+            Assert.Null(dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.Second, last.level + 1));
         }
 
         [Fact]
