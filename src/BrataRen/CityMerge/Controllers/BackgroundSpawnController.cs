@@ -3,7 +3,6 @@ using System.Linq;
 using Entitas;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Notifications;
-using BrataRen.CityMerge.Overflow;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.Tutorial;
 using BrataRen.CityMerge.UI;

@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using Entitas;
-using BrataRen.CityMerge.Ads;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Controls;
-using BrataRen.CityMerge.CustomerArea;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Notifications;
-using BrataRen.CityMerge.Notifications.BuildingNotification;
 using BrataRen.CityMerge.Tutorial;
-using BrataRen.CityMerge.UI.TutorialComponent;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.GameAnalyticsService;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using UnityEngine;

@@ -9,7 +9,6 @@ using BrataRen.CityMerge.FX;
 using BrataRen.Framework.UI;
 using BrataRen.Framework.Pooling;
 using BrataRen.CityMerge.Audio;
-using BrataRen.CityMerge.StackableItems;
 using Game.Scripts.Controllers.GAchievement;
 using Game.Scripts.Data.GAchievement;
 

@@ -17,15 +17,12 @@ using Entitas;
 using BrataRen.CityMerge.Components;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Enumerators;
 using BrataRen.CityMerge.UI;
 using BrataRen.Framework;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.UI;
 using UnityEngine;
 using Game.Scripts.Controllers;
-using Game.Scripts.Entitas.View.Events;
-using Game.Scripts.Services;
 
 namespace BrataRen.CityMerge.WorldArea
 {
