@@ -4,6 +4,7 @@ using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.Tutorial;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.DataBinding.Core;
@@ -36,6 +37,7 @@ namespace CityMerge.Tests
         readonly IDataStore dataStore;
         readonly World[] worlds = new World[2];
         readonly GameDataContext context = new GameDataContext("gamedata");
+        readonly Systems systems;
         World First { get { return worlds[0]; } }
         WGridController Grid { get { return worlds[0].GridController; } }
 
@@ -69,7 +71,7 @@ namespace CityMerge.Tests
 
             var worldManager = new WorldManager();
             var cameraSizeController = new CameraSizeController();
-            var systems = new Systems().Add(worldManager).Add(cameraSizeController);
+            systems = new Systems().Add(worldManager).Add(cameraSizeController);
             for (int i = 0; i < 2; i++)
             {
                 worlds[i] = new World((WorldType)i, worldManager, context, navigation, cameraSizeController, systems);
@@ -88,9 +90,17 @@ namespace CityMerge.Tests
                 world.DraggingController.AddDragHandler(world.GameController);
                 world.RegisterControllers();
             }
+            systems.Add(new TutorialScriptLibrary(First.CrateSpawnController, Grid, navigation, navigation, context));
             systems.Add(new ShakeController(worldManager));
             AchievementManager.Instance = null;
             systems.Add(AchievementManager.CreateAchievementManager(worlds));
+        }
+
+        /// <summary>Initializes the systems, by default with the tutorial steps done, and starts the frames.</summary>
+        void Start(bool tutorialDone = true)
+        {
+            foreach (var step in new[] { "Stepfff", "OpenSecondCrate", "TapUICrate", "Shop" })
+                ((IWDataStore)dataStore).SetBool(step, tutorialDone);
             systems.Initialize();
             new GameObject("Main").AddComponent<MainLoop>().systems = systems;
         }
@@ -140,8 +150,10 @@ namespace CityMerge.Tests
         [Fact]
         public void CratesDropOnceTheTutorialLetsThemAndNotPastMaxCrates()
         {
+            Start();
             var config = First.WorldConfig;
             config.maxCrates = 2;
+            ((IWDataStore)dataStore).SetBool("TapUICrate", false);
             Run(config.crateSpawnTime + 1);
             Assert.Equal(0, First.GetCrateCount(WorldType.First));
 
@@ -158,7 +170,7 @@ namespace CityMerge.Tests
         [Fact]
         public void TappingACrateOpensItIntoABuildingAndGrantsExperience()
         {
-            ((IWDataStore)dataStore).SetBool("TapUICrate", true);
+            Start();
             First.CrateSpawnController.SpawnWeightedCrate();
             Run(1.5f);
             var crate = First.GetAllCrateEntities().Single();
@@ -175,7 +187,7 @@ namespace CityMerge.Tests
         [Fact]
         public void DraggingMergesEqualBuildingsSwapsOthersAndPutsBackFromALockedCell()
         {
-            ((IWDataStore)dataStore).SetBool("OpenSecondCrate", true);
+            Start();
             var dragged = Place(0, 1, 1);
             Place(0, 2, 1);
             var other = Place(1, 1, 3);
@@ -200,6 +212,7 @@ namespace CityMerge.Tests
         [Fact]
         public void GoldGrowsOverTimeWithTheBuildingsOnTheGrid()
         {
+            Start();
             var building = Place(1, 2, 2);
             float period = building.softCurrencyGenerator.softCurrencyGenPeriod;
             double rate = SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First);
@@ -208,6 +221,29 @@ namespace CityMerge.Tests
 
             Assert.Equal(2 * rate, dataProvider.GetPlayerSoftCurrency(WorldType.First));
             Assert.Equal(2 * rate, context.GetValue<double>("hud.soft.First"));
+        }
+
+        [Fact]
+        public void TutorialOpensItsTwoCratesAndMergesThemBeforeTheGridUnlocks()
+        {
+            var positions = new List<CityIntVector2>(dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions);
+            Start(tutorialDone: false);
+            Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
+
+            Tap(Grid.GetCellPosition(positions[0].x, positions[0].y));
+            Run(1.5f);
+            var first = Grid.GetEntity(positions[0]);
+            Tap(first.view.view.transform.position);
+            Run(1.5f);
+            var second = Grid.GetEntity(positions[1]);
+            Tap(second.view.view.transform.position);
+            Assert.True(dataStore.GetBool("OpenSecondCrate"));
+            Assert.False(dataStore.GetBool("Stepfff"));
+
+            Drag(first, positions[1].x, positions[1].y);
+            Assert.Equal(1, Grid.GetEntity(positions[1]).building.level);
+            Assert.True(dataStore.GetBool("Stepfff"));
+            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
         }
     }
 }
