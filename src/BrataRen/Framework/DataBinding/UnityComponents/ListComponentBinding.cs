@@ -1,5 +1,6 @@
 /*
- * Builds a list from the "gamedata" context: the value at listPath is a list of item paths; on each
+ * Builds a list from the "gamedata" context: the value at listPath is a list of item paths. From
+ * Start on (and again after ContextManager.RefreshContextComponents) it watches that path; on each
  * change it makes one item per entry from itemPrefab under itemRoot and gives the item's
  * ListItemComponentBinding that path. OnListItemsCreatedEvent is raised while the items are active:
  * at once when this object is active, else when it is next enabled.
@@ -26,7 +27,7 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 		private bool itemsCreatedPending;
 		private readonly List<GameObject> items = new List<GameObject>();
 
-		void Awake()
+		void Start()
 		{
 			ContextManager.Inst.ContextsRefreshed += Bind;
 			Bind();
