@@ -48,6 +48,12 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 
 		private void Bind()
 		{
+			if (this == null)
+			{
+				// destroyed without OnDestroy (an engine reset between runs in one process)
+				ContextManager.Inst.ContextsRefreshed -= Bind;
+				return;
+			}
 			var current = ContextManager.Inst[CONTEXT_NAME];
 			if (current == null || current == context)
 			{
@@ -60,6 +66,10 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 
 		private void OnListChanged(object value)
 		{
+			if (this == null)
+			{
+				return;
+			}
 			foreach (var item in items)
 			{
 				item.SetActive(false);
