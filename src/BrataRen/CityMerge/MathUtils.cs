@@ -5,14 +5,10 @@
 using UnityEngine;
 using BrataRen.CityMerge.Data;
 
-using BrataRen.Framework.Localization;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Notification;
 using BrataRen.Framework.Services.UserService;
 
 using System;
-using BrataRen.CityMerge.Localization;
-using BrataRen.Framework.Services.Security;
 
 namespace BrataRen.CityMerge
 {
