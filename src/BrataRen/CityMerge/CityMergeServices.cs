@@ -86,6 +86,7 @@ namespace BrataRen.CityMerge
 			isInitialized = true;
 			
 			ConfigABTestUtil.multiBackendDatabase = encryptedDB;
+			abProvider = new ConfigABTestProvider(abTestConfig, userService, encryptedDB, OnABSuccess, OnABFail);
 			
 			// Example: an ID of A before boot and B after sends user_id_sync with source A and
 			// target B; an empty ID or two matching IDs send nothing.
