@@ -315,7 +315,7 @@ namespace BrataRen.CityMerge.Controllers
             double amount = 0.0;
             if (quitTime > 120f)
             {
-                var buildings = _world.GetAllBuildingEntities().ToList();
+                var buildings = _world.GetAllBuildingEntities().Where(e => e.hasSoftCurrencyGenerator).ToList();
                 for (int i = 0; i < buildings.Count; ++i)
                 {
                     Entity building = buildings[i];

@@ -3,8 +3,8 @@
  * (cellOriginX + x * cellSizeX, cellOriginY + y * cellSizeY, 0), each with a GridCellController
  * view from the cell prefab. A cell unlocks once the town's real player level reaches its
  * cellUnlockLevels[y][x]. A cell is occupied when an entity of this town in the WorldManager has
- * its grid position there. Positioning an entity sets its grid position at once, places or tweens
- * its view and adds it to the WorldManager; persist saves the map.
+ * its grid position there. Positioning an entity sets its grid position and its town at once,
+ * places or tweens its view and adds it to the WorldManager; persist saves the map.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -198,6 +198,7 @@ namespace BrataRen.CityMerge.WorldArea
         {
             var dimensions = entity.hasGrid ? entity.grid.dimensions : new CityIntVector2(1, 1);
             entity.ReplaceGrid(dimensions, new CityIntVector2(x, y));
+            entity.ReplaceWorld(_type);
         }
 
         void AddToWorld(Entity entity, bool persist)
