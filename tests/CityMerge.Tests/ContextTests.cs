@@ -45,7 +45,6 @@ namespace CityMerge.Tests
         [Fact]
         public void ShopListItemsReadTheirBuildingIdAtTheirPath()
         {
-            World.ActiveWorld = WorldType.First;
             context.UpdateAllShopDataForBuildingType(BuildingType.Residential);
 
             var items = context.GetValue<List<string>>("shop.items");
