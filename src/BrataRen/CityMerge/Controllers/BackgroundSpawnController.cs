@@ -159,7 +159,7 @@ namespace BrataRen.CityMerge.Controllers
         bool IsReadyForGiftNotificatin()
         {
             return _worlds.Aggregate(true,
-                (current, world) => current && world.GiftBoxReplenishController.ReadyForClaim);
+                (current, world) => current && !world.GiftBoxReplenishController.ReadyForClaim);
         }
         
         void ScheduleGiftBoxNotification()
