@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.Logger;
+using BrataRen.Framework.Services;
+using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using UnityEngine;
 using Xunit;
@@ -12,6 +15,19 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class FrameworkTests
     {
+        [Fact]
+        public void BootRegistersEveryServiceBeforeAnyStartSoAnalyticsFindsTheDataStore()
+        {
+            Fresh.Engine();
+            var analytics = new AnalyticsService(new List<AnalyticsImplementationAbstract>());
+            ServiceLocator.Boot(new Dictionary<Type, IProvider>
+            {
+                { typeof(AnalyticsService), analytics },
+                { typeof(IDataStore), new MultiBackendDatabase(new PlayerPrefsDB(encrypt: false)) },
+            });
+            Assert.True(analytics.IsReady());
+        }
+
         [Fact]
         public void SavedValuesSurviveAFreshLoadAndUnsavedOnesAreNotOnDisk()
         {
