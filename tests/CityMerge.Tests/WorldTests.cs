@@ -230,8 +230,7 @@ namespace CityMerge.Tests
             Start(tutorialDone: false);
             Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
 
-            Tap(Grid.GetCellPosition(positions[0].x, positions[0].y));
-            Run(1.5f);
+            Run(3.5f);
             var first = Grid.GetEntity(positions[0]);
             Tap(first.view.view.transform.position);
             Run(1.5f);

@@ -4,7 +4,7 @@
  * TutorialScriptLibrary adds and removes triggers); the first step not yet done is the current one,
  * and once what it waits for has happened it is done and "<id>_completed" goes to OnComplete.
  * The steps of the script library wait for:
- *   Welcome (crate_tutorial), "tap": a tap on the welcome message; the first tutorial crate drops then.
+ *   Welcome (crate_tutorial), "time" duration 2: the welcome shows for 2 seconds; the first tutorial crate drops then.
  *   OpenSecondCrate (crate_tutorial), "crateOpen" count 2: both tutorial crates opened; dragging opens then.
  *   Stepfff (crate_tutorial), "merge": the two buildings merged; the grid unlocks then.
  *   TapUICrate (crate_ui_tutorial), "tap": a tap on the crate bar; crates drop from then on.
@@ -29,6 +29,7 @@ namespace BrataRen.CityMerge.Tutorial
         readonly HashSet<TutorialStepData> done = new HashSet<TutorialStepData>();
         int cratesOpened;
         bool merged;
+        float elapsed;
 
         public TutorialController(List<TutorialStepData> tutorialData)
         {
@@ -51,12 +52,16 @@ namespace BrataRen.CityMerge.Tutorial
         public void Update(float dt)
         {
             var step = Current;
-            if (!isEnabled || step == null || !IsMet(step))
+            if (!isEnabled || step == null)
+                return;
+            elapsed += dt;
+            if (!IsMet(step))
                 return;
 
             done.Add(step);
             cratesOpened = 0;
             merged = false;
+            elapsed = 0;
             if (OnComplete != null)
                 OnComplete(step.id + "_completed");
         }
@@ -65,6 +70,8 @@ namespace BrataRen.CityMerge.Tutorial
         {
             switch (step.waitFor)
             {
+                case "time":
+                    return elapsed >= step.duration;
                 case "tap":
                     return Input.GetMouseButtonDown(0);
                 case "crateOpen":

@@ -16,6 +16,7 @@ namespace BrataRen.CityMerge.Tutorial
         public string trigger;
         public string waitFor;
         public int count;
+        public float duration;
     }
 
     public class TutorialCrates
