@@ -113,9 +113,17 @@ namespace UnityEngine
 
         // ---------- components and blank serialized fields ----------
 
+        /// <summary>As the engine does, a behaviour without a parameterless constructor is made without running one.</summary>
+        static Component NewComponent(Type type)
+        {
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return (Component)Activator.CreateInstance(type, true);
+            return (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+        }
+
         internal static Component AddComponent(GameObject go, Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = NewComponent(type);
             c.owner = go;
             go.components.Add(c);
             FillBlank(c, go);
@@ -217,7 +225,7 @@ namespace UnityEngine
             for (int i = 1; i < source.components.Count; i++)
             {
                 Component sc = source.components[i];
-                var c = (Component)Activator.CreateInstance(sc.GetType(), true);
+                var c = NewComponent(sc.GetType());
                 c.owner = go;
                 go.components.Add(c);
                 map[sc] = c;

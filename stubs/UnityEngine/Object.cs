@@ -107,11 +107,13 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        /// <summary>Depth first, self included; objects inactive in the hierarchy are skipped.</summary>
+        /// <summary>Depth first; the object itself is always searched, inactive children are skipped.</summary>
         public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
+            foreach (Component c in components) if (c is T t && !c.destroyed) return t;
+            var list = new List<T>();
+            foreach (Transform child in transform.children) Collect(child.gameObject, false, list);
+            return list.Count > 0 ? list[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
