@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.ConfigABTest;
-using BrataRen.Framework.Helpers.Crypto;
 using BrataRen.Framework.Notification;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Advertising;

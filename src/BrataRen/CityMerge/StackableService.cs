@@ -16,7 +16,6 @@ using System.Collections;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.Services.UserService;
-using BrataRen.CityMerge.Util;
 using static BrataRen.CityMerge.Data.DataKeys.DataKeys;
 
 namespace BrataRen.CityMerge

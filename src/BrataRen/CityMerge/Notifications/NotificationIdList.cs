@@ -4,14 +4,10 @@
 using Entitas;
 using UnityEngine;
 using BrataRen.Framework.Services;
-using BrataRen.CityMerge.Util;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Context;
-using BrataRen.Framework.Services.Notification;
 using BrataRen.Framework.Services.UserService;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Localization;
-using BrataRen.Framework.Services.Analytics.Events.Game;
 using static BrataRen.CityMerge.Data.DataKeys.DataKeys;
 
 namespace BrataRen.CityMerge.Notifications

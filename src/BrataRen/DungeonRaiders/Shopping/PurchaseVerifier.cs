@@ -6,7 +6,6 @@
  * its true or false result either way.
  */
 using BrataRen.CityMerge;
-using BrataRen.CityMerge.Localization;
 using BrataRen.Framework.Context;
 using BrataRen.Framework.CoroutineController;
 using BrataRen.Framework.Logger;

@@ -1,8 +1,8 @@
 /*
  * Keeps a table of notification data keyed by id and hands chosen entries to a platform adapter to
  * schedule. Callers first Add an entry and then Notify it by id, and Notify picks the options from
- * the call, then the entry, then the defaults. Cancel, CancelAll and ClearAll go straight to the
- * adapter and never touch the table.
+ * the call, then the entry, then the defaults. Cancel and ClearAll go straight to the adapter;
+ * CancelAll also empties the table, so entries added again afterwards carry their new delays.
  */
 using System;
 using System.Collections.Generic;
@@ -14,8 +14,7 @@ namespace BrataRen.Framework.Notification
     {
         private NotificationOptions defaultOptions = null;
         /// <summary>
-        /// Entries are only ever added and never removed, not even by Cancel, so an id stays taken
-        /// for the life of this object.
+        /// Entries are removed only by CancelAll; until then an id stays taken.
         /// </summary>
         private Dictionary<int, NotificationData> notificationDataDict = null;
         private INotificationAdapter notificationAdapter = null;
@@ -140,6 +139,7 @@ namespace BrataRen.Framework.Notification
         /// </summary>
         public void CancelAll()
         {
+            notificationDataDict.Clear();
             notificationAdapter.CancelAll();
         }
 

@@ -62,7 +62,7 @@ namespace BrataRen.Framework.Notification
                 return;
             }
 
-            notification.Notify(id, null);
+            notification.Cancel(id);
         }
 
         public void CancelAll()
