@@ -191,7 +191,7 @@ namespace BrataRen.CityMerge.Audio
         /// </summary>
         /// <param name="eventId">Audio event id.</param>
         /// <param name="isLooping">If set to <c>true</c> is looping.</param>
-        public void PlayEffect(string eventId, bool isLooping, float pitch = 1f, float volume = 1f)
+        public void PlayEffect(string eventId, bool isLooping = false, float pitch = 1f, float volume = 1f)
         {
         	// With sfx off the call is dropped, not queued; a looping effect keeps its source busy
         	// until it is stopped.
@@ -237,7 +237,7 @@ namespace BrataRen.CityMerge.Audio
         /// Assigns the clip to source 0 even when music is off, so turning music on later through
         /// the binding plays this clip.
         /// </summary>
-        public void PlayBackgroundMusic(string eventId, bool isLooping, float pitch = 1f, float volume = 1f)
+        public void PlayBackgroundMusic(string eventId, bool isLooping = true, float pitch = 1f, float volume = 1f)
         {
             AudioClip music = GetEffectClip(eventId);
 
@@ -260,7 +260,7 @@ namespace BrataRen.CityMerge.Audio
         /// Applies the settings to source 0 and stops it; the eventId only has to resolve to some
         /// clip, not to the one that is playing.
         /// </summary>
-        public void StopBackgroundMusic(string eventId, bool isLooping, float pitch = 1f, float volume = 1f)
+        public void StopBackgroundMusic(string eventId, bool isLooping = true, float pitch = 1f, float volume = 1f)
         {
             AudioClip music = GetEffectClip(eventId);
 

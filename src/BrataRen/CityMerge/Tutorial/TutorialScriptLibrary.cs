@@ -4,8 +4,6 @@ using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.DataProvision;
-using BrataRen.Framework.DataProvision.Providers;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.UI;

@@ -4,7 +4,6 @@ using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Pooling;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.UI;
-using Panel.Views;
 using UnityEngine.UI;
 using UnityEngine;
 namespace BrataRen.CityMerge.UI

@@ -2,7 +2,6 @@ using System;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.CityMerge.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Extentions;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;

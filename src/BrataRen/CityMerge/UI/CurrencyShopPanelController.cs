@@ -11,7 +11,6 @@ using BrataRen.Framework.Logger;
 using BrataRen.Framework.UI;
 
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Bazaar;
 using BrataRen.CityMerge.Trackers;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.Tutorial;

@@ -3,18 +3,14 @@ using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Controls;
 using BrataRen.CityMerge.Controllers;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.Progression;
-using BrataRen.CityMerge.ScriptableObjects;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework;
 using BrataRen.Framework.DataBinding.Core;
-using BrataRen.Framework.InfoData;
 using BrataRen.Framework.Pooling;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.UI;
-using Panel.Views;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,9 +1,6 @@
 using BrataRen.CityMerge.Audio;
 using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Resource;
-using BrataRen.Framework.UI.Animate;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.UI.Animate.Animator;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using BrataRen.CityMerge.UI;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.UI.Animate;
-using BrataRen.Framework.UI.Animate.Animator;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.UI;
 using BrataRen.Framework.UI;
-using BrataRen.Framework.UI.Animate;
-using BrataRen.Framework.UI.Animate.Animator;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
