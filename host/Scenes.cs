@@ -74,6 +74,7 @@ namespace CityMerge.Host
         {
             var gameObject = new GameObject(name);
             gameObject.tag = tag;
+            gameObject.transform.position = new Vector3(0, 0, -10);
             return gameObject.AddComponent<Camera>();
         }
 
