@@ -46,7 +46,7 @@ namespace CityMerge.Host
             AddView<AccumulatedCurrencyPanelView>("accumulated_currency_panel");
             AddView<AchievementPanelView>("achievement_panel", v => AddList(v.achievementListComponentBinding, "achievements.items", v.achievementItemRoot, ListItem<AchievementItemController>()));
             AddView<CurrShopRedirectPanelView>("currency_redirect_shop_view");
-            AddView<CurrencyShopPanelView>("currency_shop_view", v => AddList(AddChild<ListComponentBinding>(v.gameObject, "storeList"), "store.items", v.shopItemRoot, ListItem<ShopItemController>()));
+            AddView<CurrencyShopPanelView>("currency_shop_view", v => AddList(v.gameObject.AddComponent<ListComponentBinding>(), "store.items", v.shopItemRoot, ListItem<ShopItemController>()));
             AddView<DiamondPanelView>("diamond_panel");
             AddView<DoubleGoldProductionPanelView>("double_gold_production_panel");
             AddView<DoubledPanelView>("doubled_panel");
@@ -87,13 +87,6 @@ namespace CityMerge.Host
             wire?.Invoke(view);
             gameObject.SetActive(true);
             return view;
-        }
-
-        static T AddChild<T>(GameObject parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
         }
 
         static void AddList(ListComponentBinding list, string listPath, GameObject itemRoot, GameObject itemPrefab)
