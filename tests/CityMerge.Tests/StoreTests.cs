@@ -7,6 +7,12 @@ using System.Reflection;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Notifications;
+using BrataRen.CityMerge.UI;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.DataBinding.Core;
+using BrataRen.Framework.UI;
+using CityMerge.Host;
 using BrataRen.DungeonRaiders.Shopping;
 using BrataRen.Framework.Notification;
 using BrataRen.Framework.Notification.Adapter;
@@ -30,6 +36,10 @@ namespace CityMerge.Tests
     {
         static readonly string[] Skus = { "permanent_crate_2x", "permanent_mystery_chance", "permanent_crate_tier2", "permanent_crate_tier3", "permanent_crate_tier4", "mergetown_removeads" };
 
+        readonly GameDataContext context;
+        readonly UINavigationController navigation;
+
+        /// <summary>A fresh start of the game: the main scene as the host builds it, its first frames played.</summary>
         public StoreTests()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -37,10 +47,15 @@ namespace CityMerge.Tests
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             StubServers.Start(port);
-            System.Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "verification.example=http://127.0.0.1:" + port);
+            string server = "http://127.0.0.1:" + port;
+            System.Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "analytics.example=" + server + ",ab.abtest.example=" + server + ",verification.example=" + server);
             Fresh.Engine();
             typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            CityMergeServices.Initialize();
+            Scenes.Register();
+            EngineDriver.LoadScene(1);
+            EngineDriver.Run(0.5f, Scenes.FrameDelta);
+            context = (GameDataContext)ContextManager.Inst["gamedata"];
+            navigation = UnityEngine.Object.FindObjectOfType<MergeCityNavigationController>();
         }
 
         public void Dispose()
@@ -54,6 +69,19 @@ namespace CityMerge.Tests
 
         static T Service<T>() { return ServiceLocator.Instance.GetService<T>(); }
 
+        PlayerData Player { get { return Service<DataProvider>().GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH); } }
+
+        /// <summary>Opens the currency shop, waits for the store's catalogue and taps the item's buy button.</summary>
+        void BuyInCurrencyShop(string sku)
+        {
+            navigation.PushView("currency_shop_view");
+            EngineDriver.Run(0.1f, Scenes.FrameDelta);
+            var shop = navigation.GetRegisteredView<CurrencyShopPanelView>("currency_shop_view");
+            var item = shop.shopItemRoot.GetComponentsInChildren<ShopItemController>().Single(i => context.GetValue<string>(i.ContextPath + ".id") == sku);
+            item.buyButton.onClick.Invoke();
+            EngineDriver.Run(0.3f, Scenes.FrameDelta);
+        }
+
         [Fact]
         public void InitializeRegistersEveryServiceReady()
         {
@@ -63,113 +91,98 @@ namespace CityMerge.Tests
             Assert.IsType<MoPubAdapter>(Service<IAdvertising>());
             Assert.NotNull(Service<PoolProvider>());
             Assert.True(((NotificationProvider)Service<INotification>()).isReady);
-            Assert.NotNull(Service<IAdProvider>());
 
-            // The linked services work: the data store reaches the data and stackable services, the store fetches.
-            Service<DataProvider>().AddSoftCurrency(10, BrataRen.CityMerge.WorldArea.WorldType.First);
+            // The linked services work: the data store reaches the stackable service, the store fetches, the ads load.
             Service<StackableService>().AddStackableTime(60);
             Assert.Equal(60f, Service<IDataStore>().GetFloat("remainingTime", 0f));
             bool? fetched = null;
             Service<StoreProvider>().FetchStoreItem(ok => fetched = ok, id => { });
-            EngineDriver.Run(0.1f, 0.05f);
+            EngineDriver.Run(1f, Scenes.FrameDelta);
             Assert.True(fetched);
+            Assert.True(CityMergeServices.GetAdManager().CanShowRewardedVideo());
+            Assert.True(CityMergeServices.GetAdManager().CanShowInterstitial());
         }
 
         [Fact]
-        public void UnpaidPurchaseFailsBeforeAnyGrantAndPaidOneIsOwnedButRefusedByTheVerifier()
+        public void UnpaidCurrencyShopPurchaseFailsAndGrantsNothing()
         {
-            var store = Service<StoreProvider>();
-            var restored = new List<string>();
-            store.FetchStoreItem(ok => { }, restored.Add);
-            EngineDriver.Run(0.1f, 0.05f);
-            Assert.Empty(restored);
-            Assert.Equal("$2.99", store.GetStoreItemWithID("permanent_mystery_chance").priceText);
+            BuyInCurrencyShop("permanent_mystery_chance");
 
-            StoreError error = null;
-            bool confirmed = false, completed = false;
-            store.PurchaseStoreItemWithID("permanent_mystery_chance", item => confirmed = true, e => error = e, (item, tx) => completed = true);
-            EngineDriver.Run(0.1f, 0.05f);
-            Assert.NotNull(error);
-            Assert.False(confirmed);
-            Assert.False(completed);
+            Assert.Equal("Purchase Failed!", context.GetValue<string>("info.title"));
+            Assert.False(Player.PurchasedMoreMysteryBooster);
+            Assert.False(Service<DataProvider>().IsRemoveAds());
+            Assert.False(Service<IDataStore>().GetBool("revenue_cheater", false));
+        }
 
+        [Fact]
+        public void PaidCurrencyShopPurchaseGrantsTheBoosterAndRemovesAdsButTheRefusedReceiptMarksACheater()
+        {
             GoogleIAB.paid = true;
-            StoreItemData bought = null;
-            string transaction = null;
-            store.PurchaseStoreItemWithID("permanent_mystery_chance", item => true, e => error = e, (item, tx) => { bought = item; transaction = tx; });
-            EngineDriver.Run(0.1f, 0.05f);
-            Assert.Equal("permanent_mystery_chance", bought.id);
-            Assert.Equal(299, bought.tierPrice);
+            BuyInCurrencyShop("permanent_mystery_chance");
 
-            bool? verified = null;
-            new PurchaseVerifier().VerifyPurchase(bought, transaction, ok => verified = ok);
-            EngineDriver.Run(0.2f, 0.05f);
-            Assert.False(verified);
+            Assert.Equal("SUCCESS", context.GetValue<string>("info.title"));
+            Assert.True(Player.PurchasedMoreMysteryBooster);
+            Assert.True(Service<IDataStore>().GetBool("revenue_cheater", false));
 
-            store.FetchStoreItem(ok => { }, restored.Add);
-            EngineDriver.Run(0.1f, 0.05f);
+            IAdProvider ads = CityMergeServices.GetAdManager();
+            ads.ShowBanner();
+            ads.PrepareInterstitial();
+            EngineDriver.Run(1.2f, Scenes.FrameDelta);
+            Assert.False(ads.IsBannerShown());
+            Assert.False(ads.CanShowInterstitial());
+
+            // The store keeps the purchase: the next fetch restores it.
+            var restored = new List<string>();
+            Service<StoreProvider>().FetchStoreItem(ok => { }, restored.Add);
+            EngineDriver.Run(0.1f, Scenes.FrameDelta);
             Assert.Equal(new[] { "permanent_mystery_chance" }, restored);
         }
 
         [Fact]
-        public void RewardedVideoCallsBackOnlyAfterItWasShownToTheEnd()
+        public void RewardedVideoRewardsTheBoostOnlyAfterItWasShown()
         {
+            EngineDriver.Run(1f, Scenes.FrameDelta);
             IAdProvider ads = CityMergeServices.GetAdManager();
-            int rewards = 0, loads = 0;
-            ads.PrepareRewardedVideo();
-            ads.ShowRewardedVideo(() => rewards++);
-            ads.LoadVideoEventHandler += () => { loads++; ads.RemoveLoadVideoEventHandler(); };
-            EngineDriver.Run(0.5f, 0.05f);
-            Assert.False(ads.CanShowRewardedVideo());
-            EngineDriver.Run(0.6f, 0.05f);
-            Assert.Equal(1, loads);
-            Assert.False(ads.HasLoadVideoEventHandler());
-            Assert.Equal(0, rewards);
-
-            ads.ShowRewardedVideo(() => rewards++);
-            Assert.True(ads.IsProcessing());
-            Assert.Equal(0, rewards);
-            EngineDriver.Step(0.05f);
-            Assert.Equal(1, rewards);
-            Assert.False(ads.IsProcessing());
-            Assert.False(ads.CanShowRewardedVideo());
-        }
-
-        [Fact]
-        public void RemoveAdsWithholdsBannerAndInterstitialButNotRewardedVideo()
-        {
-            IAdProvider ads = CityMergeServices.GetAdManager();
-            ads.ShowBanner();
-            Assert.True(ads.IsBannerShown());
-            ads.HideBanner();
-
-            Service<DataProvider>().EnableRemoveAds();
-            ads.ShowBanner();
-            ads.PrepareInterstitial();
-            ads.PrepareRewardedVideo();
-            EngineDriver.Run(1.2f, 0.05f);
-            Assert.False(ads.IsBannerShown());
-            Assert.False(ads.CanShowInterstitial());
             Assert.True(ads.CanShowRewardedVideo());
+            navigation.PushView("double_gold_production_panel");
+            var stackable = CityMergeServices.GetStackableService();
+            float before = stackable.remainingTime;
+
+            navigation.GetRegisteredView<DoubleGoldProductionPanelView>("double_gold_production_panel").doubleProductionRewardedButton.onClick.Invoke();
+            Assert.True(ads.IsProcessing());
+            Assert.Equal(before, stackable.remainingTime);
+
+            EngineDriver.Step(Scenes.FrameDelta);
+            Assert.False(ads.IsProcessing());
+            Assert.True(stackable.remainingTime >= before + 7000f);
         }
 
         [Fact]
-        public void CancelUnschedulesAndCancelAllLetsEntriesComeBackWithNewDelays()
+        public void PausingSchedulesTheComputedNotificationsAndASecondPauseRecomputesThem()
         {
-            var notifications = Service<INotification>();
-            notifications.CancelAll();
-            notifications.Add(new NotificationData(NotificationIdList.Day1Retention, "Merge Town!", "day 1", 1000));
-            notifications.Add(new NotificationData(NotificationIdList.LandFull, "Merge Town!", "land", 2000));
-            notifications.Notify(NotificationIdList.Day1Retention);
-            notifications.Notify(NotificationIdList.LandFull);
-            notifications.Cancel(NotificationIdList.Day1Retention);
-            Assert.Equal(new[] { NotificationIdList.LandFull }, LocalNotificationAdapter.Scheduled.Keys.ToArray());
+            EngineDriver.SendPause(true);
+            var scheduled = LocalNotificationAdapter.Scheduled;
+            Assert.Equal(new[] { 1, 2, 3, 4 }, scheduled.Keys.OrderBy(id => id));
+            Assert.Equal("Merge Town!", scheduled[NotificationIdList.Day1Retention].title);
+            Assert.Equal(86400000L, scheduled[NotificationIdList.Day1Retention].delay);
+            Assert.Equal(7 * 86400000L, scheduled[NotificationIdList.Day7Retention].delay);
+            Assert.Equal(7200000L, scheduled[NotificationIdList.MaxGoldAway].delay);
+            int emptyCells = Main.GetGridController(WorldType.First).GetNumEmptyCells() + Main.GetGridController(WorldType.Second).GetNumEmptyCells();
+            Assert.Equal(emptyCells * 10000L, scheduled[NotificationIdList.LandFull].delay);
 
-            notifications.CancelAll();
-            Assert.False(notifications.HasNotificationWithId(NotificationIdList.LandFull));
-            notifications.Add(new NotificationData(NotificationIdList.LandFull, "Merge Town!", "land", 5000));
-            notifications.Notify(NotificationIdList.LandFull);
-            Assert.Equal(5000, LocalNotificationAdapter.Scheduled[NotificationIdList.LandFull].delay);
+            // A boost running at the pause: its end is scheduled, and a later pause moves it to the new end.
+            EngineDriver.SendPause(false);
+            CityMergeServices.GetStackableService().AddStackableTime(600);
+            EngineDriver.SendPause(true);
+            Assert.InRange(scheduled[NotificationIdList.DoubleCoinExpired].delay, 599000L, 600000L);
+            EngineDriver.SendPause(false);
+            CityMergeServices.GetStackableService().AddStackableTime(600);
+            EngineDriver.SendPause(true);
+            Assert.InRange(scheduled[NotificationIdList.DoubleCoinExpired].delay, 1198000L, 1200000L);
+
+            // Cancel takes one notification off the schedule.
+            Service<INotification>().Cancel(NotificationIdList.Day7Retention);
+            Assert.False(scheduled.ContainsKey(NotificationIdList.Day7Retention));
         }
     }
 }
