@@ -13,7 +13,6 @@ using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.UI;
 using CityMerge.Host;
-using BrataRen.DungeonRaiders.Shopping;
 using BrataRen.Framework.Notification;
 using BrataRen.Framework.Notification.Adapter;
 using BrataRen.Framework.Pooling;
