@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>Every error logged so far (Debug.LogError, LogException and exceptions caught in messages, coroutines, tweens).</summary>
         public static IReadOnlyList<string> Errors { get { lock (Debug.errors) return Debug.errors.ToArray(); } }
 
-        /// <summary>The exceptions among them.</summary>
+        /// <summary>The exceptions that escaped game code (thrown out of messages, coroutines, tweens) or went to LogException.</summary>
         public static IReadOnlyList<Exception> Exceptions { get { lock (Debug.errors) return Debug.exceptions.ToArray(); } }
 
         public static void RegisterScene(int buildIndex, Action build) { Engine.scenes[buildIndex] = build; }

@@ -144,12 +144,15 @@ namespace UnityEngine
             lock (errors)
             {
                 errors.Add(line);
-                if (message is Exception e) exceptions.Add(e);
             }
             Console.WriteLine("Error: " + line);
         }
 
-        public static void LogException(Exception exception) { LogError(exception); }
+        public static void LogException(Exception exception)
+        {
+            lock (errors) exceptions.Add(exception);
+            LogError(exception);
+        }
     }
 
     /// <summary>Int, float and string preferences kept in playerprefs.json under Application.persistentDataPath.</summary>
