@@ -42,7 +42,7 @@ namespace CityMerge.Host
             navigation.AddComponent<UIEventSystem>();
             navigation.AddComponent<EventSystem>();
 
-            AddView<BottomPanelView>("bottom_panel_view").alwaysShow = true;
+            AddView<BottomPanelView>("bottom_panel_view", v => v.alwaysShow = true);
             AddView<AccumulatedCurrencyPanelView>("accumulated_currency_panel");
             AddView<AchievementPanelView>("achievement_panel", v => AddList(v.achievementListComponentBinding, "achievements.items", v.achievementItemRoot, ListItem<AchievementItemController>()));
             AddView<CurrShopRedirectPanelView>("currency_redirect_shop_view");

@@ -7,6 +7,7 @@ using System.Runtime.Loader;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Tutorial;
+using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
@@ -117,6 +118,7 @@ namespace CityMerge.Tests
             var dataProvider = ServiceLocator.Instance.GetService<DataProvider>();
             Assert.NotNull(dataProvider);
             Assert.True(TutorialController.context.HasTrigger("crate_tutorial"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<BottomPanelView>());
 
             var positions = dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
             Run(3.5f);
