@@ -383,7 +383,13 @@ namespace BrataRen.CityMerge.Data
         }
 
         // The ad service reads IsRemoveAds; callers persist the player data afterwards.
-        public void EnableRemoveAds() { Player.RemoveAds = true; }
+        public void EnableRemoveAds()
+        {
+            Player.RemoveAds = true;
+            var adProvider = ServiceLocator.Instance.GetService<IAdProvider>();
+            if (adProvider != null)
+                adProvider.HideBanner();
+        }
         public bool IsRemoveAds() { return Player.RemoveAds; }
         #endregion
 
