@@ -1,7 +1,8 @@
 // Stand-in for the servers the game calls, on http://127.0.0.1:PORT/ (PORT: the first argument).
 // The game's hosts are pointed here with UNITY_HOST_MAP, e.g.
 //   UNITY_HOST_MAP=analytics.example=http://127.0.0.1:PORT,analytics-sandbox.example=http://127.0.0.1:PORT,ab.abtest.example=http://127.0.0.1:PORT,<verifier host>=http://127.0.0.1:PORT
-//   POST /                 analytics collector: keeps the event (the JSON body) and answers "ok"
+//   POST /                 analytics collector: keeps the event (the JSON body) once by its "id" and answers "ok";
+//                          an event sent again (its "ok" was not heard before the app stopped) is not kept twice
 //   POST /id-mapping       id-mapping (attribution) endpoint: the same
 //   GET  /received         every event kept so far, as a JSON array
 //   POST /collector/off    the collector and id-mapping answer 503 "off" (and keep nothing) until POST /collector/on
@@ -28,6 +29,7 @@ namespace CityMerge.Servers
         static readonly string[] Tests = { "test_1", "test_2" };
         static readonly string[] Variants = { "control", "variant_a", "variant_b" };
         static readonly List<string> received = new List<string>();
+        static readonly HashSet<string> receivedIds = new HashSet<string>();
         static readonly Dictionary<string, string[]> assignments = new Dictionary<string, string[]>();
         static readonly Random random = new Random();
         static HttpListener listener;
@@ -92,7 +94,10 @@ namespace CityMerge.Servers
             if (method == "POST" && (path == "" || path == "id-mapping"))
             {
                 if (CollectorOn)
-                    lock (received) received.Add(body);
+                {
+                    string id = JsonDocument.Parse(body).RootElement.GetProperty("id").GetString();
+                    lock (received) if (receivedIds.Add(id)) received.Add(body);
+                }
                 else
                 {
                     status = 503;
