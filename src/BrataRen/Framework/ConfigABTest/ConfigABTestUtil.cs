@@ -2,8 +2,7 @@
  * What the config/AB-test backends share: the endpoints and app identity copied from the
  * ConfigABTestConfig, the user service and data store, and the user's AB assignment (test key and
  * variant key) and remote configuration, kept in that data store. The assignment is read from the
- * store each time, so analytics payloads carry the latest one, also from an earlier run when the
- * server cannot be reached.
+ * store each time, so analytics payloads carry the latest one.
  */
 namespace BrataRen.Framework.ConfigABTest
 {

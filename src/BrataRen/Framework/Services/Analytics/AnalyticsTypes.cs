@@ -5,10 +5,7 @@
  */
 namespace BrataRen.Framework.Services.Analytics
 {
-    using System;
-    using System.Collections.Generic;
-
-    /// <summary>Production posts to the GA production endpoint and Adjust production; Sandbox to the sandbox ones.</summary>
+    /// <summary>Production selects Adjust production and GA's PROD mode; Sandbox selects Adjust's sandbox and DEBUG mode.</summary>
     public enum Environment { Sandbox, Production }
 
     /// <summary>SYNC selects BufferSync (one request in flight), ASYNC selects BufferAsync.</summary>
@@ -21,11 +18,6 @@ namespace BrataRen.Framework.Services.Analytics
 
     public interface IAnalytics
     {
-        bool IsReady();
-        void TrackEvent(string eventName, Dictionary<string, string> eventData = null);
-        void TrackRevenue(int amount, Dictionary<string, string> parameters = null);
-        object CreateServerRevenueEvent(string i_implementation, int i_amount, Dictionary<string, string> i_parameters = null);
-        void AddConfigFromContext(string key, Func<string> data);
     }
 
     public static class AnalyticsEvents
