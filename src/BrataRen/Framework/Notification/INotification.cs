@@ -5,9 +5,6 @@ namespace BrataRen.Framework.Notification
 {
 	public interface INotification
 	{
-		void SetDefaultOptions(NotificationOptions options);
-		NotificationOptions GetDefaultOptions();
-		void Add(int id, string title, string body, long delay = 0, NotificationOptions options = null);
 		void Add(NotificationData data);
 		bool HasNotificationWithId(int id);
 		void Notify(int id, NotificationOptions options = null);

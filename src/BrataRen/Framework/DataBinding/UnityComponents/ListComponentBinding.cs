@@ -15,7 +15,7 @@ namespace BrataRen.Framework.DataBinding.UnityComponents
 {
 	public class ListComponentBinding : MonoBehaviour
 	{
-		public const string CONTEXT_NAME = "gamedata";
+		const string CONTEXT_NAME = "gamedata";
 
 		public string listPath;
 		public GameObject itemPrefab;

@@ -10,11 +10,8 @@ namespace BrataRen.Framework.Services.Database
 {
 	public class PlayerPrefsDB : IDataStore
 	{
-		private readonly bool encrypt;
-
 		public PlayerPrefsDB(bool encrypt)
 		{
-			this.encrypt = encrypt;
 		}
 
 		public void Awake() { }

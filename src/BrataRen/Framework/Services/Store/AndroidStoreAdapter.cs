@@ -79,7 +79,7 @@ namespace BrataRen.Framework.Services.Store
 			foreach (var sku in skus)
 			{
 				items[sku.productId] = new StoreItemData { id = sku.productId, priceText = sku.price, tierPrice = (int)(sku.priceAmountMicros / 10000),
-					storeData = new StoreItemData.StoreData { productId = sku.productId, title = sku.title, price = sku.price, priceCurrencyCode = sku.priceCurrencyCode } };
+					storeData = new StoreItemData.StoreData { productId = sku.productId, price = sku.price, priceCurrencyCode = sku.priceCurrencyCode } };
 			}
 			foreach (var purchase in purchases)
 			{
@@ -97,7 +97,7 @@ namespace BrataRen.Framework.Services.Store
 
 		static StoreItemData.PurchaseData ToPurchaseData(GooglePurchase purchase)
 		{
-			return new StoreItemData.PurchaseData { orderId = purchase.orderId, purchaseToken = purchase.purchaseToken, signature = purchase.signature };
+			return new StoreItemData.PurchaseData { purchaseToken = purchase.purchaseToken, signature = purchase.signature };
 		}
 
 		void OnInventoryFailed(string error)

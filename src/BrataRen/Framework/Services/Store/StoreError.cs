@@ -13,10 +13,5 @@ namespace BrataRen.Framework.Services.Store
 			this.code = code;
 			this.message = message;
 		}
-
-		public override string ToString()
-		{
-			return "StoreError(" + code + "): " + message;
-		}
 	}
 }

@@ -10,14 +10,12 @@ namespace BrataRen.Framework.Services
 		public class StoreData
 		{
 			public string productId;
-			public string title;
 			public string price;
 			public string priceCurrencyCode;
 		}
 
 		public class PurchaseData
 		{
-			public string orderId;
 			public string purchaseToken;
 			public string signature;
 		}

@@ -29,10 +29,5 @@ namespace BrataRen.Framework.Services.Verification
 			this.type = type;
 			this.message = message;
 		}
-
-		public override string ToString()
-		{
-			return type + ": " + message;
-		}
 	}
 }
