@@ -1,7 +1,7 @@
 // Stand-in for the Adjust Unity SDK (v4 API, namespace com.adjust.sdk): Adjust's servers cannot be reached,
 // so start answers as they do for a working session: on the next frame it reports a session success with
 // this device's adid (made once and kept in PlayerPrefs), and trackEvent reports an event success the same
-// way, through the delegates set on the config.
+// way, through the delegates set on the config. Nothing fails here, so the failure delegates are never called.
 namespace com.adjust.sdk
 {
     using System;
@@ -10,58 +10,43 @@ namespace com.adjust.sdk
 
     public enum AdjustEnvironment { Sandbox, Production }
 
-    public enum AdjustLogLevel { Verbose = 1, Debug, Info, Warn, Error, Assert, Suppress }
+    public enum AdjustLogLevel { Verbose = 1, Info = 3 }
 
     public class AdjustConfig
     {
-        internal readonly string appToken;
-        internal readonly AdjustEnvironment environment;
-        internal AdjustLogLevel logLevel = AdjustLogLevel.Info;
         internal string sceneName = "Adjust";
         internal Action<AdjustSessionSuccess> sessionSuccess;
-        internal Action<AdjustSessionFailure> sessionFailure;
         internal Action<AdjustEventSuccess> eventSuccess;
-        internal Action<AdjustEventFailure> eventFailure;
 
         public AdjustConfig(string appToken, AdjustEnvironment environment)
         {
-            this.appToken = appToken;
-            this.environment = environment;
         }
 
-        public void setLogLevel(AdjustLogLevel logLevel) { this.logLevel = logLevel; }
+        public void setLogLevel(AdjustLogLevel logLevel) { }
 
         public void setSessionSuccessDelegate(Action<AdjustSessionSuccess> callback, string sceneName = "Adjust") { sessionSuccess = callback; this.sceneName = sceneName; }
 
-        public void setSessionFailureDelegate(Action<AdjustSessionFailure> callback, string sceneName = "Adjust") { sessionFailure = callback; this.sceneName = sceneName; }
+        public void setSessionFailureDelegate(Action<AdjustSessionFailure> callback, string sceneName = "Adjust") { this.sceneName = sceneName; }
 
         public void setEventSuccessDelegate(Action<AdjustEventSuccess> callback, string sceneName = "Adjust") { eventSuccess = callback; this.sceneName = sceneName; }
 
-        public void setEventFailureDelegate(Action<AdjustEventFailure> callback, string sceneName = "Adjust") { eventFailure = callback; this.sceneName = sceneName; }
+        public void setEventFailureDelegate(Action<AdjustEventFailure> callback, string sceneName = "Adjust") { this.sceneName = sceneName; }
     }
 
     public class AdjustEvent
     {
-        public readonly string eventToken;
-        public double? revenue;
-        public string currency;
+        public AdjustEvent(string eventToken) { }
 
-        public AdjustEvent(string eventToken) { this.eventToken = eventToken; }
-
-        public void setRevenue(double amount, string currency)
-        {
-            revenue = amount;
-            this.currency = currency;
-        }
+        public void setRevenue(double amount, string currency) { }
     }
 
     public class AdjustSessionSuccess { public string Adid; }
 
-    public class AdjustSessionFailure { public string Adid; }
+    public class AdjustSessionFailure { }
 
-    public class AdjustEventSuccess { public string Adid; public string EventToken; }
+    public class AdjustEventSuccess { public string Adid; }
 
-    public class AdjustEventFailure { public string Adid; public string EventToken; }
+    public class AdjustEventFailure { }
 
     /// <summary>Lives on the GameObject named by the config's sceneName and delivers the callbacks in its Update.</summary>
     public class Adjust : MonoBehaviour
@@ -87,7 +72,7 @@ namespace com.adjust.sdk
         public static void trackEvent(AdjustEvent adjustEvent)
         {
             if (config != null && config.eventSuccess != null)
-                callbacks.Add(() => config.eventSuccess(new AdjustEventSuccess { Adid = GetAdid(), EventToken = adjustEvent.eventToken }));
+                callbacks.Add(() => config.eventSuccess(new AdjustEventSuccess { Adid = GetAdid() }));
         }
 
         static string GetAdid()

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the MoPub ads SDK (MoPub, MoPubManager). Every ad unit fills: a requested ad loads LOAD_SECONDS
  * later on the engine clock, and a shown full-screen ad is dismissed on the next frame, a rewarded one after
- * granting its reward. Banners load when created and show until hidden or destroyed. Events come through
+ * granting its reward. Banners show from when they are created until hidden or destroyed. Events come through
  * MoPubManager, as on a device.
  */
 using System;
@@ -12,7 +12,7 @@ public static class MoPub
 {
 	public enum AdPosition { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
 
-	public const float LOAD_SECONDS = 1f;
+	const float LOAD_SECONDS = 1f;
 
 	// The SDK's state lives on its manager object, so a new scene host starts from a fresh SDK.
 	static HashSet<string> loaded { get { return MoPubManager.Instance.loaded; } }
@@ -20,19 +20,14 @@ public static class MoPub
 	static Dictionary<string, AdPosition> banners { get { return MoPubManager.Instance.banners; } }
 	static HashSet<string> bannersShown { get { return MoPubManager.Instance.bannersShown; } }
 
-	public static bool TestMode { get; private set; }
-
 	public static void InitializeSdk(string anyAdUnitId, bool testMode)
 	{
-		TestMode = testMode;
-		MoPubManager.Post(0f, () => MoPubManager.OnSdkInitializedEvent?.Invoke(anyAdUnitId));
 	}
 
 	public static void CreateBanner(string adUnitId, AdPosition position)
 	{
 		banners[adUnitId] = position;
 		bannersShown.Add(adUnitId);
-		MoPubManager.Post(LOAD_SECONDS, () => { if (banners.ContainsKey(adUnitId)) MoPubManager.OnAdLoadedEvent?.Invoke(adUnitId, 50f); });
 	}
 
 	public static void ShowBanner(string adUnitId, bool shouldShow)
@@ -58,7 +53,7 @@ public static class MoPub
 
 	public static void RequestInterstitialAd(string adUnitId)
 	{
-		Request(adUnitId, () => MoPubManager.OnInterstitialLoadedEvent?.Invoke(adUnitId));
+		Request(adUnitId);
 	}
 
 	public static bool IsInterstitialReady(string adUnitId)
@@ -93,7 +88,7 @@ public static class MoPub
 		});
 	}
 
-	static void Request(string adUnitId, Action onLoaded)
+	static void Request(string adUnitId, Action onLoaded = null)
 	{
 		if (loaded.Contains(adUnitId) || !requested.Add(adUnitId))
 			return;
@@ -101,16 +96,13 @@ public static class MoPub
 		{
 			requested.Remove(adUnitId);
 			loaded.Add(adUnitId);
-			onLoaded();
+			onLoaded?.Invoke();
 		});
 	}
 }
 
 public class MoPubManager : MonoBehaviour
 {
-	public static Action<string> OnSdkInitializedEvent;
-	public static Action<string, float> OnAdLoadedEvent;
-	public static Action<string> OnInterstitialLoadedEvent;
 	public static Action<string> OnInterstitialDismissedEvent;
 	public static Action<string> OnRewardedVideoLoadedEvent;
 	public static Action<string, string, float> OnRewardedVideoReceivedRewardEvent;

@@ -12,10 +12,7 @@ namespace Prime31
 {
 	public class GoogleSkuInfo
 	{
-		public string title;
 		public string price;
-		public string type;
-		public string description;
 		public string productId;
 		public string priceCurrencyCode;
 		public long priceAmountMicros;
@@ -25,10 +22,8 @@ namespace Prime31
 	{
 		public string orderId;
 		public string productId;
-		public long purchaseTime;
 		public string purchaseToken;
 		public string signature;
-		public string developerPayload;
 	}
 
 	public static class GoogleIAB
@@ -36,15 +31,15 @@ namespace Prime31
 		/// <summary>Set only by tests: a paid store lets purchases through.</summary>
 		public static bool paid = false;
 
-		// The catalogue as the Play console would list it: sku, title, price in micros (USD).
-		static readonly Dictionary<string, KeyValuePair<string, long>> catalogue = new Dictionary<string, KeyValuePair<string, long>>
+		// The catalogue as the Play console would list it: sku, price in micros (USD).
+		static readonly Dictionary<string, long> catalogue = new Dictionary<string, long>
 		{
-			{ "permanent_crate_2x", new KeyValuePair<string, long>("Faster Crates", 2990000) },
-			{ "permanent_mystery_chance", new KeyValuePair<string, long>("More Mystery", 2990000) },
-			{ "permanent_crate_tier2", new KeyValuePair<string, long>("Better Crates II", 4990000) },
-			{ "permanent_crate_tier3", new KeyValuePair<string, long>("Better Crates III", 9990000) },
-			{ "permanent_crate_tier4", new KeyValuePair<string, long>("Better Crates IV", 19990000) },
-			{ "mergetown_removeads", new KeyValuePair<string, long>("Remove Ads", 1990000) },
+			{ "permanent_crate_2x", 2990000 },
+			{ "permanent_mystery_chance", 2990000 },
+			{ "permanent_crate_tier2", 4990000 },
+			{ "permanent_crate_tier3", 9990000 },
+			{ "permanent_crate_tier4", 19990000 },
+			{ "mergetown_removeads", 1990000 },
 		};
 		static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
 		static string publicKey;
@@ -52,7 +47,6 @@ namespace Prime31
 		public static void init(string key)
 		{
 			publicKey = key;
-			GoogleIABManager.Post(() => GoogleIABManager.billingSupportedEvent?.Invoke());
 		}
 
 		public static void queryInventory(string[] skus)
@@ -61,18 +55,17 @@ namespace Prime31
 			var infos = new List<GoogleSkuInfo>();
 			foreach (var sku in skus)
 			{
-				KeyValuePair<string, long> entry;
-				if (!catalogue.TryGetValue(sku, out entry))
+				long micros;
+				if (!catalogue.TryGetValue(sku, out micros))
 					continue;
-				infos.Add(new GoogleSkuInfo { productId = sku, title = entry.Key, description = entry.Key, type = "inapp",
-					priceAmountMicros = entry.Value, priceCurrencyCode = "USD", price = "$" + (entry.Value / 1000000.0).ToString("0.00") });
+				infos.Add(new GoogleSkuInfo { productId = sku, priceAmountMicros = micros, priceCurrencyCode = "USD", price = "$" + (micros / 1000000.0).ToString("0.00") });
 				if (owned.ContainsKey(sku))
 					purchases.Add(owned[sku]);
 			}
 			GoogleIABManager.Post(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(purchases, infos));
 		}
 
-		public static void purchaseProduct(string sku, string developerPayload = "")
+		public static void purchaseProduct(string sku)
 		{
 			// Google's billing response codes: 3 unavailable, 4 item unavailable, 7 already owned.
 			int response = publicKey == null || !paid ? 3 : !catalogue.ContainsKey(sku) ? 4 : owned.ContainsKey(sku) ? 7 : 0;
@@ -82,8 +75,7 @@ namespace Prime31
 				GoogleIABManager.Post(() => GoogleIABManager.purchaseFailedEvent?.Invoke(error, response));
 				return;
 			}
-			var purchase = new GooglePurchase { productId = sku, developerPayload = developerPayload,
-				orderId = "GPA." + Guid.NewGuid().ToString("N").Substring(0, 16), purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+			var purchase = new GooglePurchase { productId = sku, orderId = "GPA." + Guid.NewGuid().ToString("N").Substring(0, 16),
 				purchaseToken = Guid.NewGuid().ToString("N"), signature = Convert.ToBase64String(Guid.NewGuid().ToByteArray()) };
 			owned[sku] = purchase;
 			GoogleIABManager.Post(() => GoogleIABManager.purchaseSucceededEvent?.Invoke(purchase));
@@ -91,26 +83,16 @@ namespace Prime31
 
 		public static void consumeProduct(string sku)
 		{
-			GooglePurchase purchase;
-			if (owned.TryGetValue(sku, out purchase))
-			{
-				owned.Remove(sku);
-				GoogleIABManager.Post(() => GoogleIABManager.consumePurchaseSucceededEvent?.Invoke(purchase));
-			}
-			else
-				GoogleIABManager.Post(() => GoogleIABManager.consumePurchaseFailedEvent?.Invoke("Item not owned: " + sku));
+			owned.Remove(sku);
 		}
 	}
 
 	public class GoogleIABManager : MonoBehaviour
 	{
-		public static Action billingSupportedEvent;
 		public static Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 		public static Action<string> queryInventoryFailedEvent;
 		public static Action<GooglePurchase> purchaseSucceededEvent;
 		public static Action<string, int> purchaseFailedEvent;
-		public static Action<GooglePurchase> consumePurchaseSucceededEvent;
-		public static Action<string> consumePurchaseFailedEvent;
 
 		static GoogleIABManager instance;
 		readonly List<Action> pending = new List<Action>();
