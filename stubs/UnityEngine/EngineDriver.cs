@@ -15,10 +15,6 @@ namespace UnityEngine
         public static float NetworkWaitSeconds { get; set; } = 10f;
 
         public static bool QuitRequested { get; private set; }
-        public static List<string> OpenedUrls { get; } = new List<string>();
-
-        public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
-        public static NetworkReachability InternetReachability { get { return Application.internetReachability; } set { Application.internetReachability = value; } }
 
         /// <summary>Every error logged so far (Debug.LogError, LogException and exceptions caught in messages, coroutines, tweens).</summary>
         public static IReadOnlyList<string> Errors { get { lock (Debug.errors) return Debug.errors.ToArray(); } }
@@ -58,16 +54,14 @@ namespace UnityEngine
 
         public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
 
-        /// <summary>Presses a mouse button: GetMouseButtonDown is true during the next frame, GetMouseButton until release.</summary>
+        /// <summary>Presses a mouse button: GetMouseButtonDown is true during the next frame.</summary>
         public static void MouseDown(int button)
         {
-            Input.held[button] = true;
             Input.down[button] = true;
         }
 
         public static void MouseUp(int button)
         {
-            Input.held[button] = false;
             Input.up[button] = true;
         }
 
@@ -86,11 +80,8 @@ namespace UnityEngine
             Input.Reset();
             EventSystem.current = null;
             QuitRequested = false;
-            OpenedUrls.Clear();
             ScreenWidth = 1080;
             ScreenHeight = 1920;
-            Application.platform = RuntimePlatform.LinuxPlayer;
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             lock (Debug.errors)
             {
                 Debug.errors.Clear();

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInQuad, easeInCubic, easeOutCubic, easeOutSine, easeOutExpo, easeOutBack, easeInBack, easeOutBounce, easeInOutBounce }
+public enum LeanTweenType { linear, easeOutQuad, easeInQuad, easeInCubic, easeOutCubic, easeOutSine, easeOutExpo, easeOutBack, easeInBack, easeOutBounce, easeInOutBounce }
 
 /// <summary>One tween. Each frame it advances by Time.deltaTime; at the end it lands exactly on its target, sends onUpdate with it and then onComplete.</summary>
 public class LTDescr

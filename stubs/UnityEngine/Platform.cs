@@ -33,7 +33,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
+    public enum KeyCode { Escape = 27, D = 100, T = 116 }
 
     public struct Touch
     {
@@ -43,7 +43,7 @@ namespace UnityEngine
     /// <summary>Input state that EngineDriver sets; the Down/Up edges last for the next frame.</summary>
     public static class Input
     {
-        internal static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
+        internal static readonly bool[] down = new bool[3], up = new bool[3];
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
@@ -51,7 +51,6 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
 
-        public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
@@ -66,14 +65,13 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            Array.Clear(held, 0, 3);
             mousePosition = Vector3.zero;
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -92,8 +90,8 @@ namespace UnityEngine
         public static string productName { get { return "CityMerge"; } }
         public static string identifier { get { return "com.example.citymerge"; } }
         public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static RuntimePlatform platform { get; } = RuntimePlatform.LinuxPlayer;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         /// <summary>Sends OnApplicationQuit and marks the run as ended (EngineDriver.QuitRequested).</summary>
         public static void Quit()
@@ -104,7 +102,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            EngineDriver.OpenedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
         }
     }
@@ -183,8 +180,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
