@@ -97,10 +97,7 @@ namespace Entitas.Serialization.Blueprints {
 namespace Entitas.CodeGenerator {
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
     public class PoolAttribute : Attribute {
-        public readonly string poolName;
-
         public PoolAttribute(string poolName) {
-            this.poolName = poolName;
         }
     }
 }

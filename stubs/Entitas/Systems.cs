@@ -23,10 +23,9 @@ namespace Entitas {
         void Cleanup();
     }
 
-    public class Systems : IInitializeSystem, IExecuteSystem, ICleanupSystem {
+    public class Systems : IInitializeSystem, IExecuteSystem {
         readonly List<IInitializeSystem> _initializeSystems = new List<IInitializeSystem>();
         readonly List<IExecuteSystem> _executeSystems = new List<IExecuteSystem>();
-        readonly List<ICleanupSystem> _cleanupSystems = new List<ICleanupSystem>();
 
         public virtual Systems Add(ISystem system) {
             var initializeSystem = system as IInitializeSystem;
@@ -36,10 +35,6 @@ namespace Entitas {
             var executeSystem = system as IExecuteSystem;
             if (executeSystem != null) {
                 _executeSystems.Add(executeSystem);
-            }
-            var cleanupSystem = system as ICleanupSystem;
-            if (cleanupSystem != null) {
-                _cleanupSystems.Add(cleanupSystem);
             }
             return this;
         }
@@ -53,12 +48,6 @@ namespace Entitas {
         public void Execute() {
             for (int i = 0; i < _executeSystems.Count; i++) {
                 _executeSystems[i].Execute();
-            }
-        }
-
-        public void Cleanup() {
-            for (int i = 0; i < _cleanupSystems.Count; i++) {
-                _cleanupSystems[i].Cleanup();
             }
         }
     }
