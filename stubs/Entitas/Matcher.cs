@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace Entitas {
     public interface IMatcher {
-        int[] indices { get; }
         bool Matches(Entity entity);
     }
 
@@ -17,8 +16,6 @@ namespace Entitas {
         Matcher(int[] allOfIndices) {
             _allOfIndices = allOfIndices.Distinct().OrderBy(i => i).ToArray();
         }
-
-        public int[] indices { get { return _allOfIndices; } }
 
         public static IMatcher AllOf(params int[] indices) {
             return new Matcher(indices);

@@ -31,7 +31,7 @@ namespace Entitas {
     }
 
     public static class EntityExtension {
-        public const string COMPONENT_SUFFIX = "Component";
+        const string COMPONENT_SUFFIX = "Component";
 
         public static string RemoveComponentSuffix(this string componentName) {
             return componentName.EndsWith(COMPONENT_SUFFIX, StringComparison.Ordinal)

@@ -15,21 +15,7 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
-        bool value;
-
         public ToggleEvent onValueChanged { get; } = new ToggleEvent();
-
-        /// <summary>Setting a new value sends onValueChanged, as a tap does.</summary>
-        public bool isOn
-        {
-            get { return value; }
-            set
-            {
-                if (this.value == value) return;
-                this.value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
     }
 
     public class Image : MonoBehaviour
