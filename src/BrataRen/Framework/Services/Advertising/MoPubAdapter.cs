@@ -1,7 +1,7 @@
 /*
  * Ads through the MoPub SDK. The ad-unit ids come from idMap under the banner type, each interstitial type and
- * the rewarded type. A banner moves by being made again at the new position. Each shown ad and earned reward is
- * tracked as an "ad_impression" analytics event.
+ * the rewarded type. A banner moves by being made again at the new position. Each banner made, full-screen ad
+ * shown and reward earned is tracked as an "ad_impression" analytics event.
  */
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@
  * One GA record, posted as JSON to the analytics collector. EventFactory fills it from the event's
  * own values, the current session, the config's identity and device fields, and the config's
  * PayloadAdditions, evaluated when the event is made (the AB test_key and variant_key come this
- * way). The id lets the buffer and the collector tell a resent event from a new one.
+ * way). The id lets the collector tell a resent event from a new one.
  */
 namespace BrataRen.Framework.Services.Analytics
 {
