@@ -1,7 +1,7 @@
 /*
  * Online gold: each building of the world pays its SoftCurrencyGenFactory rate (doubled inside the
  * factory while its party house has fun, and doubled again in the first world while the double-gold
- * boost runs) once every softCurrencyGenPeriod seconds, counted from when it was first seen. When
+ * boost runs) once every softCurrencyGenPeriod seconds, counted from when it was made. When
  * the gold makes a shop building affordable that was not before, the shop button shows a
  * notification ("shopNotification" for this world) until the shop is opened.
  */
@@ -20,7 +20,6 @@ namespace BrataRen.CityMerge.Controllers
         private readonly GameDataContext gameDataContext;
         private DataProvider dataProvider;
         private bool couldPurchase;
-        private bool hasNewItemInShop;
 
         public SoftCurrencyGenerationController(World world, GameDataContext gameDataContext)
         {
@@ -30,12 +29,7 @@ namespace BrataRen.CityMerge.Controllers
 
         public bool HasNewItemInShop
         {
-            get { return hasNewItemInShop; }
-            set
-            {
-                hasNewItemInShop = value;
-                gameDataContext.SetValue("shopNotification", value, _world.Type);
-            }
+            set { gameDataContext.SetValue("shopNotification", value, _world.Type); }
         }
 
         public void HideShopNotification()
@@ -60,11 +54,8 @@ namespace BrataRen.CityMerge.Controllers
                 var generator = entity.softCurrencyGenerator;
                 if (Time.time < generator.nextSoftCurrGenTime)
                     continue;
-                if (generator.nextSoftCurrGenTime > 0)
-                {
-                    Earn(entity);
-                    earned = true;
-                }
+                Earn(entity);
+                earned = true;
                 generator.nextSoftCurrGenTime = Time.time + generator.softCurrencyGenPeriod;
             }
 
