@@ -1,7 +1,8 @@
 /*
  * Special buildings (Monuments) come only while the special-buildings toggle of the DataProvider is
  * on: then, whenever no Monument (as crate or building) stands in the town the spawner drops crates
- * for, one Monument crate drops there, whatever the crate count.
+ * for, one Monument crate drops there, whatever the crate count. The shipped building data holds
+ * no Monument, so none drops.
  */
 using System.Linq;
 using Entitas;
