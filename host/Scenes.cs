@@ -1,8 +1,8 @@
 /*
  * The two scenes of the game, built as the engine would load them from the project: scene 0 is
  * the splash with the Loader, scene 1 the main scene's root objects. Root objects are made in
- * scene order: Main first (its Awake boots the services that the views' OnEnable uses), then the
- * navigation controller, then the views, which register with it and hide themselves in Awake.
+ * scene order: the cameras, Main (its Awake boots the services that the views' OnEnable uses), then
+ * the navigation controller, then the views, which register with it and hide themselves in Awake.
  */
 using System;
 using UnityEngine;
