@@ -237,7 +237,7 @@ public class GameDataContext : DataContext
         var store = ServiceLocator.Instance.GetService<StoreProvider>();
         var items = Data.GetSingleData<Dictionary<string, PriceCurrency>>("Data/storeItems").Keys.Select(id =>
         {
-            var item = store == null ? null : store.GetStoreItemWithID(id);
+            var item = store.GetStoreItemWithID(id);
             return (object)new { id, price = item == null ? string.Empty : item.priceText };
         }).ToList();
         SetValue("store.items", LoadObjectListIntoContext(items, "store.item"));
