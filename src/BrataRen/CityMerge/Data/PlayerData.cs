@@ -2,7 +2,8 @@
  * The saved state of a player (Data/defaultPlayerData is the new-player template): per town the
  * experience, gold, saved map and timers; then the unlocked buildings, shop purchase counts,
  * achievements, boosters bought and settings. playerBuildings is the single-town layout of older
- * saves, kept empty.
+ * saves, kept empty. Nothing in the game asks for the notification permission, so the template
+ * has IsAskForLocalNotification set.
  */
 using System;
 using System.Collections.Generic;
