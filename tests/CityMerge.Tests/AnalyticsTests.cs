@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using BrataRen.CityMerge;
 using BrataRen.Framework.ConfigABTest;
@@ -25,14 +23,7 @@ namespace CityMerge.Tests
     {
         public AnalyticsTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            StubServers.Start(port);
-            string server = "http://127.0.0.1:" + port;
-            StubServers.CollectorOn = true;
-            System.Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "analytics.example=" + server + ",ab.abtest.example=" + server);
+            Fresh.Servers();
         }
 
         public void Dispose()

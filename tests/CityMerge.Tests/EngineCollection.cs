@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using CityMerge.Servers;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +24,20 @@ namespace CityMerge.Tests
             System.Environment.SetEnvironmentVariable("CITYMERGE_DATA", data);
             EngineDriver.Reset();
             return data;
+        }
+
+        /// <summary>The stand-in servers on a free local port, with the code's hosts mapped to them.</summary>
+        public static void Servers()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            StubServers.Start(port);
+            StubServers.CollectorOn = true;
+            string server = "http://127.0.0.1:" + port;
+            System.Environment.SetEnvironmentVariable("UNITY_HOST_MAP",
+                "analytics.example=" + server + ",ab.abtest.example=" + server + ",verification.example=" + server);
         }
     }
 }

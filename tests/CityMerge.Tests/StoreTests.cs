@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
@@ -41,13 +39,7 @@ namespace CityMerge.Tests
         /// <summary>A fresh start of the game: the main scene as the host builds it, its first frames played.</summary>
         public StoreTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            StubServers.Start(port);
-            string server = "http://127.0.0.1:" + port;
-            System.Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "analytics.example=" + server + ",ab.abtest.example=" + server + ",verification.example=" + server);
+            Fresh.Servers();
             Fresh.Engine();
             typeof(CityMergeServices).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Scenes.Register();
