@@ -1,7 +1,7 @@
 /*
  * Achievement definitions (read from DataProvider.ACHIEVEMENTS_PATH) and the saved progress of
- * each. Prerequisites: 0 or -1 marks a starting achievement (-1 also keeps it off the panel until
- * it can be claimed); any other value is the Id that must be done first.
+ * each. Prerequisites: 0 or -1 marks a starting achievement (-1 a hidden one: it never advances,
+ * and the panel shows it only when saved as claimable); any other value is the Id that must be done first.
  */
 using System;
 using System.Collections.Generic;
