@@ -43,18 +43,6 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void ShopListItemsReadTheirBuildingIdAtTheirPath()
-        {
-            context.UpdateAllShopDataForBuildingType(BuildingType.Residential);
-
-            var items = context.GetValue<List<string>>("shop.items");
-            var expected = dataProvider.GetSingleData<BuildingData>("Data/Buildings/building_data").buildingData
-                .Where(b => b.buildingType == BuildingType.Residential && b.worldType == WorldType.First)
-                .OrderBy(b => b.level).Select(b => b.id);
-            Assert.Equal(expected, items.Select(path => context.GetValue<string>(path + ".id")));
-        }
-
-        [Fact]
         public void FixedPathsReachTheirReaders()
         {
             var sfx = new BindingObject();

@@ -29,10 +29,11 @@ namespace CityMerge.Tests
             return grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate).ToList();
         }
 
-        static ShopItemController Item(string id)
-        {
-            return Shop.shopItemRoot.GetComponentsInChildren<ShopItemController>().Single(i => Context.GetValue<string>(i.ContextPath + ".id") == id);
-        }
+        static ShopItemController[] Items() { return Shop.shopItemRoot.GetComponentsInChildren<ShopItemController>(); }
+
+        static string Id(ShopItemController item) { return Context.GetValue<string>(item.ContextPath + ".id"); }
+
+        static ShopItemController Item(string id) { return Items().Single(i => Id(i) == id); }
 
         static InfoPanelView Info { get { return Navigation.GetRegisteredView<InfoPanelView>(AppViews.INFO_PANEL); } }
 
@@ -53,14 +54,13 @@ namespace CityMerge.Tests
 
             Play.Click(Navigation.shopButton);
             Assert.True(Shop.gameObject.activeSelf);
-            foreach (var tab in new[] { Shop.servicesTabButton, Shop.commercialTabButton, Shop.residentialTabButton })
+            var tabs = new[] { (Shop.servicesTabButton, BuildingType.Service), (Shop.commercialTabButton, BuildingType.Commercial), (Shop.residentialTabButton, BuildingType.Residential) };
+            foreach (var (tab, type) in tabs)
             {
                 tab.onValueChanged.Invoke(true);
                 Play.Run(0.1f);
-                var type = Context.GetValue<string>("shop.type");
-                var expected = Play.Data.GetSingleData<BuildingData>("Data/Buildings/building_data").buildingData
-                    .Where(b => b.worldType == WorldType.First && b.buildingType.ToString() == type).Select(b => b.id);
-                Assert.Equal(expected, Shop.shopItemRoot.GetComponentsInChildren<ShopItemController>().Select(i => Context.GetValue<string>(i.ContextPath + ".id")));
+                Assert.Equal(Play.Data.GetSingleData<BuildingData>("Data/Buildings/building_data").buildingData
+                    .Where(b => b.worldType == WorldType.First && b.buildingType == type).Select(b => b.id), Items().Select(Id));
             }
 
             double price = Play.Data.GetPurchaseCostOfBuildingId(owned);
@@ -121,7 +121,6 @@ namespace CityMerge.Tests
             Play.Click(Navigation.shopButton);
             Play.Click(Shop.mysteryBoxButton);
             Play.Click(Info.closeButton);
-            Play.Click(Shop.closeButton);
             var box = Crates().Single();
             var cell = box.grid.gridPosition;
             var panel = Navigation.GetRegisteredView<MysteryBoxPanelView>("mystery_panel");
