@@ -39,7 +39,10 @@ public class SROptions
     {
 		Prime31.GoogleIAB.consumeProduct("permanent_crate_2x");
 		Prime31.GoogleIAB.consumeProduct("permanent_mystery_chance");
-        Prime31.GoogleIAB.consumeProduct("unlockMoreMysteryNotification");           
+        Prime31.GoogleIAB.consumeProduct("permanent_crate_tier2");
+        Prime31.GoogleIAB.consumeProduct("permanent_crate_tier3");
+        Prime31.GoogleIAB.consumeProduct("permanent_crate_tier4");
+        Prime31.GoogleIAB.consumeProduct("mergetown_removeads");
     }
     
 	#region Ads

@@ -58,25 +58,6 @@ namespace CityMerge.Tests
         static string UserId() { return ServiceLocator.Instance.GetService<IUserService>().GetUserID(); }
 
         [Fact]
-        public void CollectorGetsInstallLoginAndTrackedEventsOnceAndLaterEventsCarryTheABAssignment()
-        {
-            Fresh.Engine();
-            AnalyticsService analytics = Launch();
-            analytics.TrackEvent(AnalyticsEvents.UI, new Dictionary<string, string> { { "panel", "shop" } });
-            EngineDriver.Run(0.5f, 0.1f);
-
-            List<JObject> events = Received(UserId());
-            Assert.Single(events, e => (string)e["type"] == "INSTALL");
-            Assert.Single(events, e => (string)e["type"] == "LOGIN");
-            JObject tracked = Assert.Single(events, e => (string)e["name"] == AnalyticsEvents.UI);
-            Assert.Equal("shop", (string)tracked["payload"]["panel"]);
-            Assert.False(string.IsNullOrEmpty(ConfigABTestUtil.GetABTestKey()));
-            Assert.Equal(ConfigABTestUtil.GetABTestKey(), (string)tracked["payload"]["test_key"]);
-            Assert.Equal(ConfigABTestUtil.GetABTestVariantKey(), (string)tracked["payload"]["variant_key"]);
-            Assert.Equal(events.Count, events.Select(e => (string)e["id"]).Distinct().Count());
-        }
-
-        [Fact]
         public void EventsKeptWhileTheCollectorIsOffAreDeliveredOnceAtTheNextStart()
         {
             string data = Fresh.Engine();

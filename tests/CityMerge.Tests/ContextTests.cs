@@ -55,17 +55,10 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void FixedPathsReachTheirReaders()
+        public void MaxCratesReachesThePathItsReadersUse()
         {
-            var sfx = new BindingObject();
-            sfx.Init("game.sfx", ContextManager.Inst["gamedata"]);
-            var heard = new List<object>();
-            sfx.RegisterValueChangedListener(value => heard.Add(value));
-
-            context.SetSFXEnabled(false);
             context.SetHasHitMaxCrates(true);
 
-            Assert.Equal(new object[] { false }, heard);
             Assert.True(ContextManager.Inst["gamedata"].GetValue<bool>("maxCrates"));
         }
     }

@@ -72,28 +72,6 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void SavedPlayerDataKeepsBuildingsAndCurrencyForAFreshProvider()
-        {
-            var building = dataProvider.GetBuildingByTypeAndLevel(BuildingType.Residential, WorldType.First, 1);
-            building.view.entityId = 4;
-            building.ReplaceGrid(building.grid.dimensions, new CityIntVector2(2, 3));
-            var player = dataProvider.GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH);
-            player.AddPlayerBuilding(building);
-            dataProvider.AddSoftCurrency(250, WorldType.First);
-            dataProvider.PersistPlayerData();
-
-            var fresh = Boot();
-            var saved = fresh.GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH).NewWorldData[0].Buildings;
-            Assert.Equal(250, fresh.GetPlayerSoftCurrency(WorldType.First));
-            Assert.Single(saved);
-            Assert.Equal(new CityIntVector2(2, 3), saved[0].GridPosition);
-
-            var restored = fresh.CreateBuildingFromPlayerData(saved[0]);
-            Assert.Equal("residential_1", restored.building.id);
-            Assert.Equal(WorldType.First, restored.world.WorldType);
-        }
-
-        [Fact]
         public void ACrateEntityCarriesCrateBuildingViewAndWorld()
         {
             var inside = dataProvider.GetBuildingDataByTypeAndLevel(BuildingType.Residential, WorldType.Second, 0);

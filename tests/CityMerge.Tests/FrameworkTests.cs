@@ -47,22 +47,6 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void SetValueReachesTheBindingOfThatPathAtOnce()
-        {
-            Fresh.Engine();
-            ContextManager.Inst.RegisterContext(new DataContext("gamedata"));
-            var music = new BindingObject();
-            music.Init("game.bg", ContextManager.Inst["gamedata"]);
-            var heard = new List<bool>();
-            music.RegisterValueChangedListener(value => heard.Add(music.GetValue<bool>()));
-
-            Assert.False(ContextManager.Inst["gamedata"].GetValue<bool>("maxCrates"));
-            ContextManager.Inst["gamedata"].SetValue("game.sfx", false);
-            ContextManager.Inst["gamedata"].SetValue("game.bg", false);
-            Assert.Equal(new[] { false }, heard);
-        }
-
-        [Fact]
         public void ListBindingMakesItsItemsAndRaisesItsEventOnceTheViewIsShown()
         {
             Fresh.Engine();

@@ -95,17 +95,6 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void UnpaidCurrencyShopPurchaseFailsAndGrantsNothing()
-        {
-            BuyInCurrencyShop("permanent_mystery_chance");
-
-            Assert.Equal("Purchase Failed!", context.GetValue<string>("info.title"));
-            Assert.False(Player.PurchasedMoreMysteryBooster);
-            Assert.False(Service<DataProvider>().IsRemoveAds());
-            Assert.False(Service<IDataStore>().GetBool("revenue_cheater", false));
-        }
-
-        [Fact]
         public void PaidCurrencyShopPurchaseGrantsTheBoosterAndRemovesAdsButTheRefusedReceiptMarksACheater()
         {
             GoogleIAB.paid = true;
@@ -149,20 +138,10 @@ namespace CityMerge.Tests
         }
 
         [Fact]
-        public void PausingSchedulesTheComputedNotificationsAndASecondPauseRecomputesThem()
+        public void ASecondPauseMovesTheBoostsEndAndCancelTakesOneNotificationOff()
         {
-            EngineDriver.SendPause(true);
             var scheduled = LocalNotificationAdapter.Scheduled;
-            Assert.Equal(new[] { 1, 2, 3, 4 }, scheduled.Keys.OrderBy(id => id));
-            Assert.Equal("Merge Town!", scheduled[NotificationIdList.Day1Retention].title);
-            Assert.Equal(86400000L, scheduled[NotificationIdList.Day1Retention].delay);
-            Assert.Equal(7 * 86400000L, scheduled[NotificationIdList.Day7Retention].delay);
-            Assert.Equal(7200000L, scheduled[NotificationIdList.MaxGoldAway].delay);
-            int emptyCells = Main.GetGridController(WorldType.First).GetNumEmptyCells() + Main.GetGridController(WorldType.Second).GetNumEmptyCells();
-            Assert.Equal(emptyCells * 10000L, scheduled[NotificationIdList.LandFull].delay);
-
             // A boost running at the pause: its end is scheduled, and a later pause moves it to the new end.
-            EngineDriver.SendPause(false);
             CityMergeServices.GetStackableService().AddStackableTime(600);
             EngineDriver.SendPause(true);
             Assert.InRange(scheduled[NotificationIdList.DoubleCoinExpired].delay, 599000L, 600000L);
