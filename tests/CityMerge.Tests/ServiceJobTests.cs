@@ -59,6 +59,7 @@ namespace CityMerge.Tests
             Play.Click(item.buyButton);
 
             Assert.Equal("Purchase Failed!", Context.GetValue<string>("info.title"));
+            Assert.NotNull(Play.View<InfoPanelView>());
             Assert.False(OwnsAnything());
             Assert.False(Play.DataStore.GetBool("revenue_cheater", false));
         }
