@@ -77,10 +77,7 @@ namespace CityMerge.Tests
             var settings = Play.View<SettingsView>();
             var music = Play.View<AudioSource>();
             Assert.Equal("AudioPlayer", music.gameObject.name);
-            // The stand-in ships no audio art, so the music source gets a looping clip and plays as with the real one.
-            music.clip = new AudioClip();
-            music.loop = true;
-            music.Play();
+            Assert.True(music.isPlaying);
             Assert.False(AudioController.Inst.IsMuted());
 
             Play.Click(settings.SoundToggler);
