@@ -63,8 +63,7 @@ namespace BrataRen.CityMerge
         /// Adds unscaled frame time until more than everySecond has passed, so changes to timeScale
         /// do not slow the timer. While time remains, it enables production and subtracts the whole
         /// elapsed span, which can take remainingTime slightly below zero: 0.5 minus 1.02 gives
-        /// -0.52, reported as 0. Once no time remains, timeElapsed is not reset, so update runs
-        /// every frame from then on.
+        /// -0.52, reported as 0.
         /// </summary>
         IEnumerator UnscaledUpdateLoop(Action update, int everySecond)
         {
@@ -79,11 +78,11 @@ namespace BrataRen.CityMerge
                             enableGoldProduction = true;
 
                         remainingTime -= timeElapsed;
-                        timeElapsed = 0.0f;
                     }
                     else if(enableGoldProduction)
                         enableGoldProduction = false;
 
+                    timeElapsed = 0.0f;
                     update();
                 }
             

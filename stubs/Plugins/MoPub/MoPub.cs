@@ -2,7 +2,7 @@
  * Stand-in for the MoPub ads SDK (MoPub, MoPubManager). Every ad unit fills: a requested ad loads LOAD_SECONDS
  * later on the engine clock, and a shown full-screen ad is dismissed on the next frame, a rewarded one after
  * granting its reward. Banners show from when they are created until hidden or destroyed. Events come through
- * MoPubManager, as on a device.
+ * MoPubManager, as on a device. Only test code sets MoPub.noFill; then no ad loads, as with no network.
  */
 using System;
 using System.Collections.Generic;
@@ -13,6 +13,9 @@ public static class MoPub
 	public enum AdPosition { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
 
 	const float LOAD_SECONDS = 1f;
+
+	/// <summary>Set only by tests: no ad loads, as on a device without a network.</summary>
+	public static bool noFill = false;
 
 	// The SDK's state lives on its manager object, so a new scene host starts from a fresh SDK.
 	static HashSet<string> loaded { get { return MoPubManager.Instance.loaded; } }
@@ -90,7 +93,7 @@ public static class MoPub
 
 	static void Request(string adUnitId, Action onLoaded = null)
 	{
-		if (loaded.Contains(adUnitId) || !requested.Add(adUnitId))
+		if (noFill || loaded.Contains(adUnitId) || !requested.Add(adUnitId))
 			return;
 		MoPubManager.Post(LOAD_SECONDS, () =>
 		{

@@ -1,0 +1,142 @@
+using System;
+using System.Linq;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Controllers;
+using BrataRen.CityMerge.UI;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.DataBinding.Core;
+using BrataRen.Framework.Services.Database;
+using BrataRen.Framework.UI;
+using Entitas;
+using UnityEngine;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    /// <summary>
+    /// Gold, offline earnings, the rewarded boosters and the panels they open, played from the host's
+    /// scenes: crates opened by a tap, panels through their buttons, offline time by a pause and a
+    /// second start with the saved quit time an hour back.
+    /// </summary>
+    [Collection("engine")]
+    public class EarningJobTests
+    {
+        static GameDataContext Context { get { return (GameDataContext)ContextManager.Inst["gamedata"]; } }
+
+        static MergeCityNavigationController Navigation { get { return Play.View<MergeCityNavigationController>(); } }
+
+        static double Gold { get { return Play.Data.GetPlayerSoftCurrency(WorldType.First); } }
+
+        static Entity[] Crates(WorldType world = WorldType.First)
+        {
+            var grid = Play.Grid(world);
+            return grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate).ToArray();
+        }
+
+        /// <summary>Waits for the first crate to drop and opens it with a tap; gives the building.</summary>
+        static Entity OpenFirstCrate()
+        {
+            Play.Run(11f);
+            var crate = Crates()[0];
+            Play.Tap(crate);
+            return Play.Grid().GetEntity(crate.grid.gridPosition);
+        }
+
+        static bool Shown<T>() where T : UIView { return Play.View<T>() != null; }
+
+        static double EarnThenPause()
+        {
+            Play.Start();
+            var building = OpenFirstCrate();
+            double rate = SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First);
+            Play.Run(2 * building.softCurrencyGenerator.softCurrencyGenPeriod + 0.5f);
+            Assert.Equal(2 * rate, Gold);
+            EngineDriver.SendPause(true);
+            return Gold;
+        }
+
+        static void ComeBackAnHourLater(double gold)
+        {
+            new PlayerPrefsDB(encrypt: false).SetString(BackgroundSpawnController.QUIT_TIME_KEY, DateTime.Now.AddHours(-1).ToBinary().ToString());
+            Play.Start();
+            var grid = Play.Grid();
+            var building = grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Single(e => e != null && !e.hasCrate);
+            double offline = (long)((int)(3600 / building.softCurrencyGenerator.softCurrencyGenPeriod)
+                * SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First) * 0.1f);
+            Assert.Equal(gold + offline, Gold);
+            Assert.Equal(0, Play.Grid().GetNumEmptyCells());
+            Assert.True(Shown<AccumulatedCurrencyPanelView>());
+
+            Play.Click(Play.View<AccumulatedCurrencyPanelView>().doubleOfflineGainRewardedButton);
+            Assert.Equal(gold + 2 * offline, Gold);
+            Assert.False(Shown<AccumulatedCurrencyPanelView>());
+            Assert.True(Shown<DoubledPanelView>());
+        }
+
+        [Fact]
+        public void BuildingsEarnGoldAndAnHourAwayBringsGoldAndCratesDoubledByAnAd()
+        {
+            Fresh.Engine();
+            var gold = new Process().Run(typeof(EarningJobTests), nameof(EarnThenPause));
+            new Process().Run(typeof(EarningJobTests), nameof(ComeBackAnHourLater), gold);
+        }
+
+        static void WatchBothBoosters()
+        {
+            Play.Start();
+            var building = OpenFirstCrate();
+            Play.Run(60f);
+            Play.Click(Navigation.doubleGoldButton);
+            Play.Click(Play.View<DoubleGoldProductionPanelView>().doubleProductionRewardedButton);
+            Assert.InRange(Context.GetValue<int>("doubleGold.remaining"), 7498, 7500);
+            Play.Run(building.softCurrencyGenerator.nextSoftCurrGenTime - Time.time + 0.1f);
+            double gold = Gold;
+            Play.Run(2 * building.softCurrencyGenerator.softCurrencyGenPeriod);
+            Assert.Equal(gold + 4 * SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First), Gold);
+
+            Play.Data.GainExperience(110, WorldType.First);
+            Play.Click(Navigation.changeSunsetWorldButton);
+            Play.Click(Navigation.sunsetCrateTimerRewardedButton);
+            Play.Click(Play.View<FasterCratesPanelView>().fasterCratesRewardedButton);
+            Assert.False(Shown<FasterCratesPanelView>());
+            int crates = Crates(WorldType.Second).Length, doubleGoldLeft = Context.GetValue<int>("doubleGold.remaining");
+            Play.Run(20f);
+            Assert.InRange(Crates(WorldType.Second).Length - crates, 3, 4);
+            Assert.InRange(Context.GetValue<float>("fasterCrates.remaining"), 279, 281);
+            Assert.InRange(Context.GetValue<int>("doubleGold.remaining"), doubleGoldLeft - 21, doubleGoldLeft - 19);
+        }
+
+        [Fact]
+        public void RewardedAdsDoubleGoldAndHalveSunsetCrateTimeWhileTheirTimersRun()
+        {
+            Process.RunFresh(typeof(EarningJobTests), nameof(WatchBothBoosters));
+        }
+
+        static void ClosePanels()
+        {
+            MoPub.noFill = true;
+            Play.Start();
+            Play.Click(Navigation.doubleGoldButton);
+            Play.Click(Play.View<DoubleGoldProductionPanelView>().closeButton);
+            Assert.False(Shown<DoubleGoldProductionPanelView>());
+
+            Play.Click(Navigation.doubleGoldButton);
+            Play.Click(Play.View<DoubleGoldProductionPanelView>().doubleProductionRewardedButton);
+            Play.Run(5f);
+            Assert.True(Shown<ErrorPanelView>());
+            Play.Click(Play.View<ErrorPanelView>().closeButton);
+            Assert.False(Shown<ErrorPanelView>());
+            Assert.True(Shown<DoubleGoldProductionPanelView>());
+            Play.Tap(new Vector3(0, -20, 0));
+            Play.Run(1f);
+            Assert.False(Shown<DoubleGoldProductionPanelView>());
+        }
+
+        [Fact]
+        public void PanelsCloseByTheirButtonOrATapOutsideAndNoVideoShowsTheErrorPanel()
+        {
+            Process.RunFresh(typeof(EarningJobTests), nameof(ClosePanels));
+        }
+    }
+}
