@@ -67,6 +67,7 @@ namespace CityMerge.Tests
             Assert.Equal(gold + offline, Gold);
             Assert.Equal(0, Play.Grid().GetNumEmptyCells());
             Assert.True(Shown<AccumulatedCurrencyPanelView>());
+            Assert.Equal("You earned : " + offline, Context.GetValue<string>("accumulated.earned"));
 
             Play.Click(Play.View<AccumulatedCurrencyPanelView>().doubleOfflineGainRewardedButton);
             Assert.Equal(gold + 2 * offline, Gold);
