@@ -83,6 +83,25 @@ namespace CityMerge.Tests
             new Process().Run(typeof(EarningJobTests), nameof(ComeBackAnHourLater), gold);
         }
 
+        /// <summary>A start an hour after the saved quit time; the first one fills both towns' free cells with crates.</summary>
+        static void AnHourAway(int greenlandCrates, int experience)
+        {
+            new PlayerPrefsDB(encrypt: false).SetString(BackgroundSpawnController.QUIT_TIME_KEY, DateTime.Now.AddHours(-1).ToBinary().ToString());
+            Play.Start();
+            Assert.Equal(greenlandCrates, Crates().Length);
+            Play.Data.GainExperience(experience, WorldType.First);
+            EngineDriver.SendPause(true);
+        }
+
+        [Fact]
+        public void OfflineCratesFillGreenlandUpToItsOwnLimitWhateverTheCratesInSunset()
+        {
+            Fresh.Engine();
+            // Nine cells open at first, both towns fill; level 3 opens twelve more, and Greenland fills up to its maxCrates (10).
+            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 9, 10);
+            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 10, 0);
+        }
+
         static void WatchBothBoosters()
         {
             Play.Start();

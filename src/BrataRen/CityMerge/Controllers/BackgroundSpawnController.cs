@@ -412,7 +412,7 @@ namespace BrataRen.CityMerge.Controllers
                 int spawnedCount = 0;
                 for (int i = 0; i < count; i++)
                 {
-                    if (dataProvider.GetSingleData("crate_count", 0) < gameConfig.maxCrates 
+                    if (_world.GetCrateCount(_world.Type) < gameConfig.maxCrates 
                         && crateSpawnController.SpawnWeightedCrate())
                     {
                         spawnedCount++;
