@@ -43,6 +43,13 @@ namespace CityMerge.Tests
             return Play.Grid().GetEntity(crate.grid.gridPosition);
         }
 
+        /// <summary>The saved quit time set an hour back, then the start.</summary>
+        static void StartAnHourAfterQuitting()
+        {
+            new PlayerPrefsDB(encrypt: false).SetString(BackgroundSpawnController.QUIT_TIME_KEY, DateTime.Now.AddHours(-1).ToBinary().ToString());
+            Play.Start();
+        }
+
         static bool Shown<T>() where T : UIView { return Play.View<T>() != null; }
 
         static double EarnThenPause()
@@ -58,8 +65,7 @@ namespace CityMerge.Tests
 
         static void ComeBackAnHourLater(double gold)
         {
-            new PlayerPrefsDB(encrypt: false).SetString(BackgroundSpawnController.QUIT_TIME_KEY, DateTime.Now.AddHours(-1).ToBinary().ToString());
-            Play.Start();
+            StartAnHourAfterQuitting();
             var grid = Play.Grid();
             var building = grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Single(e => e != null && !e.hasCrate);
             double offline = (long)((int)(3600 / building.softCurrencyGenerator.softCurrencyGenPeriod)
@@ -83,30 +89,11 @@ namespace CityMerge.Tests
             new Process().Run(typeof(EarningJobTests), nameof(ComeBackAnHourLater), gold);
         }
 
-        /// <summary>A start an hour after the saved quit time; the first one fills both towns' free cells with crates.</summary>
-        static void AnHourAway(int greenlandCrates, int experience)
-        {
-            new PlayerPrefsDB(encrypt: false).SetString(BackgroundSpawnController.QUIT_TIME_KEY, DateTime.Now.AddHours(-1).ToBinary().ToString());
-            Play.Start();
-            Assert.Equal(greenlandCrates, Crates().Length);
-            Play.Data.GainExperience(experience, WorldType.First);
-            EngineDriver.SendPause(true);
-        }
-
-        [Fact]
-        public void OfflineCratesFillGreenlandUpToItsOwnLimitWhateverTheCratesInSunset()
-        {
-            Fresh.Engine();
-            // Nine cells open at first, both towns fill; level 3 opens twelve more, and Greenland fills up to its maxCrates (10).
-            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 9, 10);
-            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 10, 0);
-        }
-
         static void WatchBothBoosters()
         {
             Play.Start();
             var building = OpenFirstCrate();
-            Play.Run(60f);
+            Play.Run(60f); // a minute without a boost, which the boost's timer must not lose
             Play.Click(Navigation.doubleGoldButton);
             Play.Click(Play.View<DoubleGoldProductionPanelView>().doubleProductionRewardedButton);
             Assert.InRange(Context.GetValue<int>("doubleGold.remaining"), 7498, 7500);
@@ -115,7 +102,7 @@ namespace CityMerge.Tests
             Play.Run(2 * building.softCurrencyGenerator.softCurrencyGenPeriod);
             Assert.Equal(gold + 4 * SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First), Gold);
 
-            Play.Data.GainExperience(110, WorldType.First);
+            Play.Data.GainExperience(110, WorldType.First); // level 8 opens Sunset
             Play.Click(Navigation.changeSunsetWorldButton);
             Play.Click(Navigation.sunsetCrateTimerRewardedButton);
             Play.Click(Play.View<FasterCratesPanelView>().fasterCratesRewardedButton);
@@ -157,6 +144,24 @@ namespace CityMerge.Tests
         public void PanelsCloseByTheirButtonOrATapOutsideAndNoVideoShowsTheErrorPanel()
         {
             Process.RunFresh(typeof(EarningJobTests), nameof(ClosePanels));
+        }
+
+        /// <summary>A start an hour after quitting (the first fills both towns' free cells with crates), then experience and a pause.</summary>
+        static void AnHourAway(int greenlandCrates, int experience)
+        {
+            StartAnHourAfterQuitting();
+            Assert.Equal(greenlandCrates, Crates().Length);
+            Play.Data.GainExperience(experience, WorldType.First);
+            EngineDriver.SendPause(true);
+        }
+
+        [Fact]
+        public void OfflineCratesFillGreenlandUpToItsOwnLimitWhateverTheCratesInSunset()
+        {
+            Fresh.Engine();
+            // Nine cells open at first, both towns fill; level 3 opens twelve more, and Greenland fills up to its maxCrates (10).
+            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 9, 10);
+            new Process().Run(typeof(EarningJobTests), nameof(AnHourAway), 10, 0);
         }
     }
 }
