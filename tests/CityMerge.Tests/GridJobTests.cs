@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using BrataRen.CityMerge;
+using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.UI.Views;
+using BrataRen.CityMerge.WorldArea;
+using Entitas;
+using UnityEngine;
+using Xunit;
+
+namespace CityMerge.Tests
+{
+    /// <summary>The grid's jobs, each from a program started through the host's scenes and played with the mouse and the bottom panel.</summary>
+    [Collection("engine")]
+    public class GridJobTests
+    {
+        static WGridController Grid { get { return Play.Grid(); } }
+
+        static List<Entity> OnGrid(bool crates)
+        {
+            return Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate == crates).ToList();
+        }
+
+        static GameConfig Config { get { return Play.Data.GetSingleData<GameConfig>("Data/gameConfig"); } }
+
+        [Fact]
+        public void CratesDropOnFreeCellsSoonerForBarTapsUpToMaxCratesOrAFullGrid() { Process.RunFresh(typeof(GridJobTests), nameof(CratesDrop)); }
+
+        static void CratesDrop()
+        {
+            Play.Start();
+            var bar = Play.View<BottomPanelView>().progressBarButton;
+            for (int i = 0; i < Config.crateSpawnTime / 2; i++)
+                Play.Click(bar);
+            Assert.Single(OnGrid(crates: true));
+
+            Config.maxCrates = 2;
+            Play.Run(3 * Config.crateSpawnTime);
+            Assert.Equal(2, OnGrid(crates: true).Count);
+
+            Config.maxCrates = 10;
+            Play.Run(10 * Config.crateSpawnTime);
+            var crates = OnGrid(crates: true);
+            Assert.Equal(Grid.GetUnlockedCells().Count, crates.Count);
+            Assert.All(crates, c => Assert.True(Grid.IsCellUnlocked(c.grid.gridPosition)));
+            Assert.Empty(EngineDriver.Exceptions);
+        }
+
+        static Entity NextCrate()
+        {
+            var before = OnGrid(crates: true);
+            while (OnGrid(crates: true).Count == before.Count)
+                Play.Click(Play.View<BottomPanelView>().progressBarButton);
+            return OnGrid(crates: true).Except(before).Single();
+        }
+
+        [Fact]
+        public void ATapOpensACrateIntoABuildingWithExperienceAndAFirstSeenOneShowsItsPanel() { Process.RunFresh(typeof(GridJobTests), nameof(CrateOpens)); }
+
+        static void CrateOpens()
+        {
+            Play.Start();
+            var crate = NextCrate();
+            Play.Tap(crate);
+            Assert.False(crate.hasCrate);
+            Assert.Equal("residential_0", crate.building.id);
+            Assert.Equal(1, Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First));
+            Assert.Null(Play.View<NewBuildingPanelView>());
+
+            Config.mysteryBoxChance = 1;
+            var box = NextCrate();
+            Play.Tap(box);
+            Play.Run(2f);
+            Play.Click(Play.View<MysteryBoxPanelView>().closeButton);
+            Assert.Equal(1 + Play.Data.GetBuildingDataById(box.building.id).expGainOnPurchase, Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First));
+            Assert.NotEqual("residential_0", box.building.id);
+            Assert.NotNull(Play.View<NewBuildingPanelView>());
+            Assert.Empty(EngineDriver.Exceptions);
+        }
+    }
+}
