@@ -77,5 +77,47 @@ namespace CityMerge.Tests
             Assert.NotNull(Play.View<NewBuildingPanelView>());
             Assert.Empty(EngineDriver.Exceptions);
         }
+
+        [Fact]
+        public void DragMovesSwapsMergesWithExperienceAndLandAndSnapsBackFromALockedCell() { Process.RunFresh(typeof(GridJobTests), nameof(Drags)); }
+
+        static void Drags()
+        {
+            Play.Start();
+            Play.Run(8 * Config.crateSpawnTime + 1);
+            foreach (var crate in OnGrid(crates: true))
+                Play.Tap(crate);
+            var player = Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData");
+            var buildings = OnGrid(crates: false);
+            Assert.Equal(8, buildings.Count);
+            Assert.Equal(8, player.GetExperience(WorldType.First));
+            var free = Grid.GetUnlockedCells().Single(c => Grid.GetEntity(c.coordinate) == null).coordinate;
+
+            var moved = buildings[0];
+            var from = moved.grid.gridPosition;
+            Play.Drag(moved, free);
+            Assert.Same(moved, Grid.GetEntity(free));
+            Assert.Null(Grid.GetEntity(from));
+
+            var target = buildings[1].grid.gridPosition;
+            Assert.False(Grid.IsCellUnlocked(new CityIntVector2(0, 1)));
+            Play.Drag(buildings[2], target);
+            var merged = Grid.GetEntity(target);
+            Assert.Equal("residential_1", merged.building.id);
+            Assert.Equal(8 + merged.experience.expGain, player.GetExperience(WorldType.First));
+            Assert.True(Grid.IsCellUnlocked(new CityIntVector2(0, 1)));
+
+            var swapped = buildings[3];
+            var swappedFrom = swapped.grid.gridPosition;
+            Play.Drag(swapped, target);
+            Assert.Same(swapped, Grid.GetEntity(target));
+            Assert.Same(merged, Grid.GetEntity(swappedFrom));
+
+            Assert.False(Grid.IsCellUnlocked(new CityIntVector2(0, 0)));
+            Play.Drag(swapped, new CityIntVector2(0, 0));
+            Assert.Same(swapped, Grid.GetEntity(target));
+            Assert.Equal(Grid.GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
+            Assert.Empty(EngineDriver.Exceptions);
+        }
     }
 }
