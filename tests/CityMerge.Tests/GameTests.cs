@@ -4,6 +4,7 @@ using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Tutorial;
+using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using Entitas;
@@ -42,14 +43,20 @@ namespace CityMerge.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<BottomPanelView>());
 
             var positions = dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
+            Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
             Play.Run(3.5f);
-            Play.Tap(Grid.GetEntity(positions[0]).view.view.transform.position);
+            Assert.Null(Grid.GetEntity(positions[1]));
+            Play.Tap(Grid.GetEntity(positions[0]));
+            Assert.False(Play.DataStore.GetBool("OpenSecondCrate"));
             Play.Run(1.5f);
-            Play.Tap(Grid.GetEntity(positions[1]).view.view.transform.position);
+            Play.Tap(Grid.GetEntity(positions[1]));
+            Assert.True(Play.DataStore.GetBool("OpenSecondCrate"));
+            Assert.False(Play.DataStore.GetBool("Stepfff"));
             int level = Grid.GetEntity(positions[1]).building.level;
             Play.Drag(Grid.GetEntity(positions[0]), positions[1]);
             Assert.Equal(level + 1, Grid.GetEntity(positions[1]).building.level);
             Assert.True(Play.DataStore.GetBool("Stepfff"));
+            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
             float crateSpawnTime = dataProvider.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime;
             Play.Run(crateSpawnTime + 1);
             Assert.Equal(0, Crates());
@@ -58,6 +65,16 @@ namespace CityMerge.Tests
             Assert.True(Play.DataStore.GetBool("TapUICrate"));
             Play.Run(crateSpawnTime + 1);
             Assert.True(Crates() > 0);
+
+            Play.Run(60);
+            Assert.True(TutorialController.context.HasTrigger("shop_tutorial"));
+            int crates = Crates();
+            Play.Run(crateSpawnTime + 1);
+            Assert.Equal(crates, Crates());
+            Play.Click(Play.View<MergeCityNavigationController>().shopButton);
+            Assert.True(Play.DataStore.GetBool("Shop"));
+            Play.Run(crateSpawnTime + 1);
+            Assert.True(Crates() > crates);
 
             EngineDriver.SendPause(true);
             string id = Grid.GetEntity(positions[1]).building.id;
