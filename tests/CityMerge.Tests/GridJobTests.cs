@@ -23,6 +23,8 @@ namespace CityMerge.Tests
 
         static GameConfig Config { get { return Play.Data.GetSingleData<GameConfig>("Data/gameConfig"); } }
 
+        static int Experience { get { return Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First); } }
+
         [Fact]
         public void CratesDropOnFreeCellsSoonerForBarTapsUpToMaxCratesOrAFullGrid() { Process.RunFresh(typeof(GridJobTests), nameof(CratesDrop)); }
 
@@ -30,6 +32,7 @@ namespace CityMerge.Tests
         {
             Play.Start();
             var bar = Play.View<BottomPanelView>().progressBarButton;
+            // half the spawn time played, the other half taken off by the taps
             for (int i = 0; i < Config.crateSpawnTime / 2; i++)
                 Play.Click(bar);
             Assert.Single(OnGrid(crates: true));
@@ -64,7 +67,7 @@ namespace CityMerge.Tests
             Play.Tap(crate);
             Assert.False(crate.hasCrate);
             Assert.Equal("residential_0", crate.building.id);
-            Assert.Equal(1, Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First));
+            Assert.Equal(1, Experience);
             Assert.Null(Play.View<NewBuildingPanelView>());
 
             Config.mysteryBoxChance = 1;
@@ -72,7 +75,7 @@ namespace CityMerge.Tests
             Play.Tap(box);
             Play.Run(2f);
             Play.Click(Play.View<MysteryBoxPanelView>().closeButton);
-            Assert.Equal(1 + Play.Data.GetBuildingDataById(box.building.id).expGainOnPurchase, Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First));
+            Assert.Equal(1 + Play.Data.GetBuildingDataById(box.building.id).expGainOnPurchase, Experience);
             Assert.NotEqual("residential_0", box.building.id);
             Assert.NotNull(Play.View<NewBuildingPanelView>());
             Assert.Empty(EngineDriver.Exceptions);
@@ -87,10 +90,9 @@ namespace CityMerge.Tests
             Play.Run(8 * Config.crateSpawnTime + 1);
             foreach (var crate in OnGrid(crates: true))
                 Play.Tap(crate);
-            var player = Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData");
             var buildings = OnGrid(crates: false);
             Assert.Equal(8, buildings.Count);
-            Assert.Equal(8, player.GetExperience(WorldType.First));
+            Assert.Equal(8, Experience);
             var free = Grid.GetUnlockedCells().Single(c => Grid.GetEntity(c.coordinate) == null).coordinate;
 
             var moved = buildings[0];
@@ -104,8 +106,9 @@ namespace CityMerge.Tests
             Play.Drag(buildings[2], target);
             var merged = Grid.GetEntity(target);
             Assert.Equal("residential_1", merged.building.id);
-            Assert.Equal(8 + merged.experience.expGain, player.GetExperience(WorldType.First));
+            Assert.Equal(8 + merged.experience.expGain, Experience);
             Assert.True(Grid.IsCellUnlocked(new CityIntVector2(0, 1)));
+            Assert.NotNull(Play.View<NewBuildingPanelView>());
 
             var swapped = buildings[3];
             var swappedFrom = swapped.grid.gridPosition;
