@@ -15,8 +15,9 @@ namespace CityMerge.Tests
 {
     /// <summary>
     /// The whole program started through the host's scenes and played with the mouse, as a player
-    /// plays the first minutes: the tutorial's crate openings, merge and crate-bar tap, then the
-    /// crate drops. Each start runs in a new process (the game's assemblies loaded afresh).
+    /// plays the first minutes: the tutorial's crate openings, merge, tap and first panel, each step
+    /// waiting for the player's action, then the crate drops. Each start runs in a new process (the
+    /// game's assemblies loaded afresh).
     /// </summary>
     [Collection("engine")]
     public class GameTests
@@ -71,8 +72,11 @@ namespace CityMerge.Tests
             int crates = Crates();
             Play.Run(crateSpawnTime + 1);
             Assert.Equal(crates, Crates());
+            var achievementButton = Play.View<BottomPanelView>().achievementButton;
+            Assert.False(achievementButton.activeSelf);
             Play.Click(Play.View<MergeCityNavigationController>().shopButton);
             Assert.True(Play.DataStore.GetBool("Shop"));
+            Assert.True(achievementButton.activeSelf);
             Play.Run(crateSpawnTime + 1);
             Assert.True(Crates() > crates);
 
