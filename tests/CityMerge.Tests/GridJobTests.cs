@@ -5,6 +5,8 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using Entitas;
+using Game.Scripts.Controllers.GAchievement;
+using Game.Scripts.Data.GAchievement;
 using UnityEngine;
 using Xunit;
 
@@ -120,6 +122,11 @@ namespace CityMerge.Tests
             Play.Drag(swapped, new CityIntVector2(0, 0));
             Assert.Same(swapped, Grid.GetEntity(target));
             Assert.Equal(Grid.GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
+
+            var mover = AchievementManager.Instance.GetAchievement(AchievementType.Move, WorldType.First);
+            double moves = mover.Value;
+            Play.Tap(swapped);
+            Assert.Equal(moves, mover.Value);
             Assert.Empty(EngineDriver.Exceptions);
         }
     }
