@@ -34,16 +34,10 @@ namespace CityMerge.Tests
             return Grid.Cells.Count(c => Grid.GetEntity(c.coordinate) != null && Grid.GetEntity(c.coordinate).hasCrate);
         }
 
-        /// <summary>The first minutes of a new player, ending with the app sent to the background; gives the merged building's id.</summary>
-        static string PlayFirstMinutes(string data)
+        /// <summary>The tutorial's two crates opened and merged, each step waiting for the one before; gives their cells.</summary>
+        static CityIntVector2[] OpenAndMergeTheTutorialCrates()
         {
-            Play.Start(tutorialDone: false);
-            var dataProvider = Play.Data;
-            Assert.NotNull(dataProvider);
-            Assert.True(TutorialController.context.HasTrigger("crate_tutorial"));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<BottomPanelView>());
-
-            var positions = dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
+            var positions = Play.Data.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
             Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
             Play.Run(3.5f);
             Assert.Null(Grid.GetEntity(positions[1]));
@@ -58,6 +52,19 @@ namespace CityMerge.Tests
             Assert.Equal(level + 1, Grid.GetEntity(positions[1]).building.level);
             Assert.True(Play.DataStore.GetBool("Stepfff"));
             Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            return positions;
+        }
+
+        /// <summary>The first minutes of a new player, ending with the app sent to the background; gives the merged building's id.</summary>
+        static string PlayFirstMinutes(string data)
+        {
+            Play.Start(tutorialDone: false);
+            var dataProvider = Play.Data;
+            Assert.NotNull(dataProvider);
+            Assert.True(TutorialController.context.HasTrigger("crate_tutorial"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<BottomPanelView>());
+
+            var positions = OpenAndMergeTheTutorialCrates();
             float crateSpawnTime = dataProvider.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime;
             Play.Run(crateSpawnTime + 1);
             Assert.Equal(0, Crates());
@@ -105,6 +112,33 @@ namespace CityMerge.Tests
             var process = new Process();
             process.Run(typeof(GameTests), nameof(PlayFirstMinutes), Fresh.Engine());
             process.Run(typeof(GameTests), nameof(NoExceptionLogged));
+        }
+
+        static void QuitAfterTheMerge()
+        {
+            Play.Start(tutorialDone: false);
+            OpenAndMergeTheTutorialCrates();
+            EngineDriver.SendPause(true);
+        }
+
+        /// <summary>Back after the merge step, the player finds the grid open and the crates that drop after the tap open.</summary>
+        static void CheckGridOpen()
+        {
+            Play.Start(tutorialDone: false);
+            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            Play.Tap(Vector3.zero);
+            Play.Run(Play.Data.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime + 1);
+            var crate = Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).First(e => e != null && e.hasCrate);
+            Play.Tap(crate);
+            Assert.False(crate.hasCrate);
+        }
+
+        [Fact]
+        public void APlayerBackAfterTheMergeStepFindsTheGridOpen()
+        {
+            Fresh.Engine();
+            new Process().Run(typeof(GameTests), nameof(QuitAfterTheMerge));
+            new Process().Run(typeof(GameTests), nameof(CheckGridOpen));
         }
 
         [Fact]

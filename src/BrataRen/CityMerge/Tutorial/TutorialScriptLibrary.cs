@@ -48,7 +48,7 @@ namespace BrataRen.CityMerge.Tutorial
             {
                 TriggerTutorial();
             }
-            if (!database.GetBool("TapUICrate", false))
+            if (!database.GetBool("Stepfff", false))
             {              
                 tutorialPositions = dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions;
                 foreach (var cell in gridController.GetUnlockedCells())
