@@ -4,6 +4,7 @@ using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Tutorial;
+using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using Entitas;
@@ -14,8 +15,9 @@ namespace CityMerge.Tests
 {
     /// <summary>
     /// The whole program started through the host's scenes and played with the mouse, as a player
-    /// plays the first minutes: the tutorial's crate openings, merge and crate-bar tap, then the
-    /// crate drops. Each start runs in a new process (the game's assemblies loaded afresh).
+    /// plays the first minutes: the tutorial's crate openings, merge, tap and first panel, each step
+    /// waiting for the player's action, then the crate drops. Each start runs in a new process (the
+    /// game's assemblies loaded afresh).
     /// </summary>
     [Collection("engine")]
     public class GameTests
@@ -32,6 +34,27 @@ namespace CityMerge.Tests
             return Grid.Cells.Count(c => Grid.GetEntity(c.coordinate) != null && Grid.GetEntity(c.coordinate).hasCrate);
         }
 
+        /// <summary>The tutorial's two crates opened and merged, each step waiting for the one before; gives their cells.</summary>
+        static CityIntVector2[] OpenAndMergeTheTutorialCrates()
+        {
+            var positions = Play.Data.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
+            Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
+            Play.Run(3.5f);
+            Assert.Null(Grid.GetEntity(positions[1]));
+            Play.Tap(Grid.GetEntity(positions[0]));
+            Assert.False(Play.DataStore.GetBool("OpenSecondCrate"));
+            Play.Run(1.5f);
+            Play.Tap(Grid.GetEntity(positions[1]));
+            Assert.True(Play.DataStore.GetBool("OpenSecondCrate"));
+            Assert.False(Play.DataStore.GetBool("Stepfff"));
+            int level = Grid.GetEntity(positions[1]).building.level;
+            Play.Drag(Grid.GetEntity(positions[0]), positions[1]);
+            Assert.Equal(level + 1, Grid.GetEntity(positions[1]).building.level);
+            Assert.True(Play.DataStore.GetBool("Stepfff"));
+            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            return positions;
+        }
+
         /// <summary>The first minutes of a new player, ending with the app sent to the background; gives the merged building's id.</summary>
         static string PlayFirstMinutes(string data)
         {
@@ -41,15 +64,7 @@ namespace CityMerge.Tests
             Assert.True(TutorialController.context.HasTrigger("crate_tutorial"));
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<BottomPanelView>());
 
-            var positions = dataProvider.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
-            Play.Run(3.5f);
-            Play.Tap(Grid.GetEntity(positions[0]).view.view.transform.position);
-            Play.Run(1.5f);
-            Play.Tap(Grid.GetEntity(positions[1]).view.view.transform.position);
-            int level = Grid.GetEntity(positions[1]).building.level;
-            Play.Drag(Grid.GetEntity(positions[0]), positions[1]);
-            Assert.Equal(level + 1, Grid.GetEntity(positions[1]).building.level);
-            Assert.True(Play.DataStore.GetBool("Stepfff"));
+            var positions = OpenAndMergeTheTutorialCrates();
             float crateSpawnTime = dataProvider.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime;
             Play.Run(crateSpawnTime + 1);
             Assert.Equal(0, Crates());
@@ -58,6 +73,19 @@ namespace CityMerge.Tests
             Assert.True(Play.DataStore.GetBool("TapUICrate"));
             Play.Run(crateSpawnTime + 1);
             Assert.True(Crates() > 0);
+
+            Play.Run(60);
+            Assert.True(TutorialController.context.HasTrigger("shop_tutorial"));
+            int crates = Crates();
+            Play.Run(crateSpawnTime + 1);
+            Assert.Equal(crates, Crates());
+            var achievementButton = Play.View<BottomPanelView>().achievementButton;
+            Assert.False(achievementButton.activeSelf);
+            Play.Click(Play.View<MergeCityNavigationController>().shopButton);
+            Assert.True(Play.DataStore.GetBool("Shop"));
+            Assert.True(achievementButton.activeSelf);
+            Play.Run(crateSpawnTime + 1);
+            Assert.True(Crates() > crates);
 
             EngineDriver.SendPause(true);
             string id = Grid.GetEntity(positions[1]).building.id;
@@ -84,6 +112,33 @@ namespace CityMerge.Tests
             var process = new Process();
             process.Run(typeof(GameTests), nameof(PlayFirstMinutes), Fresh.Engine());
             process.Run(typeof(GameTests), nameof(NoExceptionLogged));
+        }
+
+        static void QuitAfterTheMerge()
+        {
+            Play.Start(tutorialDone: false);
+            OpenAndMergeTheTutorialCrates();
+            EngineDriver.SendPause(true);
+        }
+
+        /// <summary>Back after the merge step, the player finds the grid open and the crates that drop after the tap open.</summary>
+        static void CheckGridOpen()
+        {
+            Play.Start(tutorialDone: false);
+            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            Play.Tap(Vector3.zero);
+            Play.Run(Play.Data.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime + 1);
+            var crate = Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).First(e => e != null && e.hasCrate);
+            Play.Tap(crate);
+            Assert.False(crate.hasCrate);
+        }
+
+        [Fact]
+        public void APlayerBackAfterTheMergeStepFindsTheGridOpen()
+        {
+            Fresh.Engine();
+            new Process().Run(typeof(GameTests), nameof(QuitAfterTheMerge));
+            new Process().Run(typeof(GameTests), nameof(CheckGridOpen));
         }
 
         [Fact]
