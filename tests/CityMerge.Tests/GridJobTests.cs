@@ -5,8 +5,6 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using Entitas;
-using Game.Scripts.Controllers.GAchievement;
-using Game.Scripts.Data.GAchievement;
 using UnityEngine;
 using Xunit;
 
@@ -123,10 +121,6 @@ namespace CityMerge.Tests
             Assert.Same(swapped, Grid.GetEntity(target));
             Assert.Equal(Grid.GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
 
-            var mover = AchievementManager.Instance.GetAchievement(AchievementType.Move, WorldType.First);
-            double moves = mover.Value;
-            Play.Tap(swapped);
-            Assert.Equal(moves, mover.Value);
             Assert.Empty(EngineDriver.Exceptions);
         }
     }

@@ -53,7 +53,7 @@ namespace BrataRen.CityMerge.Controllers {
 
             var isTempLocked = gridController.IsCellTempLocked(cell.coordinate.x, cell.coordinate.y);
 
-            if (isTempLocked || gridController.GetEntity(cell.coordinate) == entity)
+            if (isTempLocked)
             {
                 gridController.PositionEntity(entity, true);
                 return false;
