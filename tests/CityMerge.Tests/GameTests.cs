@@ -69,9 +69,14 @@ namespace CityMerge.Tests
             Play.Run(crateSpawnTime + 1);
             Assert.Equal(0, Crates());
 
-            Play.Tap(Vector3.zero);
+            // The player's finger on the crate bar: its click lands as the finger lifts, and brings the first crate at once.
+            EngineDriver.MousePosition = new Vector3(EngineDriver.ScreenWidth / 2, 10, 0);
+            EngineDriver.MouseDown(0);
+            Play.Run(0.1f);
+            Play.View<BottomPanelView>().progressBarButton.onClick.Invoke();
+            EngineDriver.MouseUp(0);
+            Play.Run(1f);
             Assert.True(Play.DataStore.GetBool("TapUICrate"));
-            Play.Run(crateSpawnTime + 1);
             Assert.True(Crates() > 0);
 
             Play.Run(60);

@@ -7,7 +7,8 @@
  *   Welcome (crate_tutorial), "time" duration 2: the welcome shows for 2 seconds; the first tutorial crate drops then.
  *   OpenSecondCrate (crate_tutorial), "crateOpen" count 2: both tutorial crates opened; dragging opens then.
  *   Stepfff (crate_tutorial), "merge": the two buildings merged; the grid unlocks then.
- *   TapUICrate (crate_ui_tutorial), "tap": any tap (the step points at the crate bar); crates drop from then on.
+ *   TapUICrate (crate_ui_tutorial), "tap": any tap, done as the finger lifts, after the crate bar's click
+ *   (the step points at the crate bar); crates drop from then on.
  *   Shop (shop_tutorial), "panel": any panel on screen (the step points at the shop); crate drops go on then.
  */
 using System;
@@ -73,7 +74,7 @@ namespace BrataRen.CityMerge.Tutorial
                 case "time":
                     return elapsed >= step.duration;
                 case "tap":
-                    return Input.GetMouseButtonDown(0);
+                    return Input.GetMouseButtonUp(0);
                 case "crateOpen":
                     return cratesOpened >= step.count;
                 case "merge":
