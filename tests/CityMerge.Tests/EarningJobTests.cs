@@ -2,15 +2,14 @@ using System;
 using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Controllers;
-using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.UI;
 using Entitas;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -22,17 +21,7 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class EarningJobTests
     {
-        static GameDataContext Context { get { return (GameDataContext)ContextManager.Inst["gamedata"]; } }
-
-        static MergeCityNavigationController Navigation { get { return Play.View<MergeCityNavigationController>(); } }
-
         static double Gold { get { return Play.Data.GetPlayerSoftCurrency(WorldType.First); } }
-
-        static Entity[] Crates(WorldType world = WorldType.First)
-        {
-            var grid = Play.Grid(world);
-            return grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate).ToArray();
-        }
 
         /// <summary>Waits for the first crate to drop and opens it with a tap; gives the building.</summary>
         static Entity OpenFirstCrate()
@@ -66,8 +55,7 @@ namespace CityMerge.Tests
         static void ComeBackAnHourLater(double gold)
         {
             StartAnHourAfterQuitting();
-            var grid = Play.Grid();
-            var building = grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Single(e => e != null && !e.hasCrate);
+            var building = OnGrid().Single(e => !e.hasCrate);
             double offline = (long)((int)(3600 / building.softCurrencyGenerator.softCurrencyGenPeriod)
                 * SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First) * 0.1f);
             Assert.Equal(gold + offline, Gold);
@@ -107,9 +95,9 @@ namespace CityMerge.Tests
             Play.Click(Navigation.sunsetCrateTimerRewardedButton);
             Play.Click(Play.View<FasterCratesPanelView>().fasterCratesRewardedButton);
             Assert.False(Shown<FasterCratesPanelView>());
-            int crates = Crates(WorldType.Second).Length, doubleGoldLeft = Context.GetValue<int>("doubleGold.remaining");
+            int crates = Crates(WorldType.Second).Count, doubleGoldLeft = Context.GetValue<int>("doubleGold.remaining");
             Play.Run(20f);
-            Assert.InRange(Crates(WorldType.Second).Length - crates, 3, 4);
+            Assert.InRange(Crates(WorldType.Second).Count - crates, 3, 4);
             Assert.InRange(Context.GetValue<float>("fasterCrates.remaining"), 279, 281);
             Assert.InRange(Context.GetValue<int>("doubleGold.remaining"), doubleGoldLeft - 21, doubleGoldLeft - 19);
         }
@@ -150,7 +138,7 @@ namespace CityMerge.Tests
         static void AnHourAway(int greenlandCrates, int experience)
         {
             StartAnHourAfterQuitting();
-            Assert.Equal(greenlandCrates, Crates().Length);
+            Assert.Equal(greenlandCrates, Crates().Count);
             Play.Data.GainExperience(experience, WorldType.First);
             EngineDriver.SendPause(true);
         }

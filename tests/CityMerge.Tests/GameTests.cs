@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using BrataRen.CityMerge;
-using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Tutorial;
-using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
-using Entitas;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -27,11 +25,6 @@ namespace CityMerge.Tests
         static CityIntVector2 Merged
         {
             get { return Play.Data.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.Last(); }
-        }
-
-        static int Crates()
-        {
-            return Grid.Cells.Count(c => Grid.GetEntity(c.coordinate) != null && Grid.GetEntity(c.coordinate).hasCrate);
         }
 
         /// <summary>The tutorial's two crates opened and merged, each step waiting for the one before; gives their cells.</summary>
@@ -67,7 +60,7 @@ namespace CityMerge.Tests
             var positions = OpenAndMergeTheTutorialCrates();
             float crateSpawnTime = dataProvider.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime;
             Play.Run(crateSpawnTime + 1);
-            Assert.Equal(0, Crates());
+            Assert.Empty(Crates());
 
             // The player's finger on the crate bar: its click lands as the finger lifts, and brings the first crate at once.
             EngineDriver.MousePosition = new Vector3(EngineDriver.ScreenWidth / 2, 10, 0);
@@ -77,20 +70,20 @@ namespace CityMerge.Tests
             EngineDriver.MouseUp(0);
             Play.Run(1f);
             Assert.True(Play.DataStore.GetBool("TapUICrate"));
-            Assert.True(Crates() > 0);
+            Assert.NotEmpty(Crates());
 
             Play.Run(60);
             Assert.True(TutorialController.context.HasTrigger("shop_tutorial"));
-            int crates = Crates();
+            int crates = Crates().Count;
             Play.Run(crateSpawnTime + 1);
-            Assert.Equal(crates, Crates());
+            Assert.Equal(crates, Crates().Count);
             var achievementButton = Play.View<BottomPanelView>().achievementButton;
             Assert.False(achievementButton.activeSelf);
-            Play.Click(Play.View<MergeCityNavigationController>().shopButton);
+            Play.Click(Navigation.shopButton);
             Assert.True(Play.DataStore.GetBool("Shop"));
             Assert.True(achievementButton.activeSelf);
             Play.Run(crateSpawnTime + 1);
-            Assert.True(Crates() > crates);
+            Assert.True(Crates().Count > crates);
 
             EngineDriver.SendPause(true);
             string id = Grid.GetEntity(positions[1]).building.id;
@@ -133,7 +126,7 @@ namespace CityMerge.Tests
             Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
             Play.Tap(Vector3.zero);
             Play.Run(Play.Data.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime + 1);
-            var crate = Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).First(e => e != null && e.hasCrate);
+            var crate = Crates().First();
             Play.Tap(crate);
             Assert.False(crate.hasCrate);
         }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
@@ -7,6 +6,7 @@ using BrataRen.CityMerge.WorldArea;
 using Entitas;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -15,11 +15,6 @@ namespace CityMerge.Tests
     public class GridJobTests
     {
         static WGridController Grid { get { return Play.Grid(); } }
-
-        static List<Entity> OnGrid(bool crates)
-        {
-            return Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate == crates).ToList();
-        }
 
         static GameConfig Config { get { return Play.Data.GetSingleData<GameConfig>("Data/gameConfig"); } }
 
@@ -35,15 +30,15 @@ namespace CityMerge.Tests
             // half the spawn time played, the other half taken off by the taps
             for (int i = 0; i < Config.crateSpawnTime / 2; i++)
                 Play.Click(bar);
-            Assert.Single(OnGrid(crates: true));
+            Assert.Single(Crates());
 
             Config.maxCrates = 2;
             Play.Run(3 * Config.crateSpawnTime);
-            Assert.Equal(2, OnGrid(crates: true).Count);
+            Assert.Equal(2, Crates().Count);
 
             Config.maxCrates = 10;
             Play.Run(10 * Config.crateSpawnTime);
-            var crates = OnGrid(crates: true);
+            var crates = Crates();
             Assert.Equal(Grid.GetUnlockedCells().Count, crates.Count);
             Assert.All(crates, c => Assert.True(Grid.IsCellUnlocked(c.grid.gridPosition)));
             Assert.Empty(EngineDriver.Exceptions);
@@ -51,10 +46,10 @@ namespace CityMerge.Tests
 
         static Entity NextCrate()
         {
-            var before = OnGrid(crates: true);
-            while (OnGrid(crates: true).Count == before.Count)
+            var before = Crates();
+            while (Crates().Count == before.Count)
                 Play.Click(Play.View<BottomPanelView>().progressBarButton);
-            return OnGrid(crates: true).Except(before).Single();
+            return Crates().Except(before).Single();
         }
 
         [Fact]
@@ -88,9 +83,9 @@ namespace CityMerge.Tests
         {
             Play.Start();
             Play.Run(8 * Config.crateSpawnTime + 1);
-            foreach (var crate in OnGrid(crates: true))
+            foreach (var crate in Crates())
                 Play.Tap(crate);
-            var buildings = OnGrid(crates: false);
+            var buildings = OnGrid().Where(e => !e.hasCrate).ToList();
             Assert.Equal(8, buildings.Count);
             Assert.Equal(8, Experience);
             var free = Grid.GetUnlockedCells().Single(c => Grid.GetEntity(c.coordinate) == null).coordinate;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,7 +7,9 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
+using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.WorldArea;
+using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.Services;
 using BrataRen.Framework.Services.Database;
 using CityMerge.Host;
@@ -84,6 +87,19 @@ namespace CityMerge.Tests
         public static WGridController Grid(WorldType world = WorldType.First) { return Main.GetGridController(world); }
 
         public static T View<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+        public static GameDataContext Context { get { return (GameDataContext)ContextManager.Inst["gamedata"]; } }
+
+        public static MergeCityNavigationController Navigation { get { return View<MergeCityNavigationController>(); } }
+
+        /// <summary>The buildings and crates on a town's grid.</summary>
+        public static List<Entity> OnGrid(WorldType world = WorldType.First)
+        {
+            var grid = Grid(world);
+            return grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null).ToList();
+        }
+
+        public static List<Entity> Crates(WorldType world = WorldType.First) { return OnGrid(world).Where(e => e.hasCrate).ToList(); }
 
         /// <summary>The screen point over a world position, for the orthographic main camera.</summary>
         public static Vector3 ScreenOf(Vector3 world)

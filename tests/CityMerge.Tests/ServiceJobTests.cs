@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Audio;
 using BrataRen.CityMerge.Data;
@@ -10,7 +9,6 @@ using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.ConfigABTest;
-using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.Notification.Adapter;
 using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.Services.UserService;
@@ -18,6 +16,7 @@ using CityMerge.Servers;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -25,10 +24,6 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class ServiceJobTests
     {
-        static MergeCityNavigationController Navigation { get { return Play.View<MergeCityNavigationController>(); } }
-
-        static GameDataContext Context { get { return (GameDataContext)ContextManager.Inst["gamedata"]; } }
-
         static PlayerData Player { get { return Play.Data.GetSingleData<PlayerData>(Consts.DEFAULT_PLAYER_DATA_PATH); } }
 
         static bool OwnsAnything()
@@ -42,8 +37,7 @@ namespace CityMerge.Tests
             for (int i = 0; i < drops; i++)
             {
                 Play.Run(10f);
-                var grid = Play.Grid();
-                foreach (var crate in grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate).ToList())
+                foreach (var crate in Crates())
                     Play.Tap(crate);
             }
         }

@@ -1,15 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.DataBinding.Core;
 using Entitas;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -17,17 +16,7 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class ShopJobTests
     {
-        static GameDataContext Context { get { return (GameDataContext)ContextManager.Inst["gamedata"]; } }
-
-        static MergeCityNavigationController Navigation { get { return Play.View<MergeCityNavigationController>(); } }
-
         static ShopPanelView Shop { get { return Navigation.GetRegisteredView<ShopPanelView>("shop_panel_view"); } }
-
-        static List<Entity> Crates()
-        {
-            var grid = Play.Grid();
-            return grid.Cells.Select(c => grid.GetEntity(c.coordinate)).Where(e => e != null && e.hasCrate).ToList();
-        }
 
         static ShopItemController[] Items() { return Shop.shopItemRoot.GetComponentsInChildren<ShopItemController>(); }
 

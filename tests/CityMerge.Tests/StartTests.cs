@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using BrataRen.CityMerge;
 using CityMerge.Host;
 using UnityEngine;

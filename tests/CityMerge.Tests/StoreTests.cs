@@ -7,7 +7,6 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.Notifications;
 using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
-using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.UI;
 using CityMerge.Host;

@@ -1,15 +1,14 @@
 using System.Linq;
 using BrataRen.CityMerge;
 using BrataRen.CityMerge.Data;
-using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
-using BrataRen.Framework.DataBinding.Core;
 using Entitas;
 using Game.Scripts.Controllers.GAchievement;
 using Game.Scripts.Data.GAchievement;
 using UnityEngine;
 using Xunit;
+using static CityMerge.Tests.Play;
 
 namespace CityMerge.Tests
 {
@@ -21,11 +20,6 @@ namespace CityMerge.Tests
     public class TownJobTests
     {
         static WGridController Grid { get { return Play.Grid(); } }
-
-        static Entity[] OnGrid()
-        {
-            return Grid.Cells.Select(c => Grid.GetEntity(c.coordinate)).Where(e => e != null).ToArray();
-        }
 
         /// <summary>Opens the crates that drop and merges equal buildings until the given number of merges is done.</summary>
         static void Merge(int merges)
@@ -61,10 +55,9 @@ namespace CityMerge.Tests
             Merge(1);
             Assert.Equal(AchievementState.Claim, merge.State);
 
-            Play.Click(Play.View<MergeCityNavigationController>().achievementsButton);
+            Play.Click(Navigation.achievementsButton);
             var panel = Play.View<AchievementPanelView>();
-            var context = ContextManager.Inst["gamedata"];
-            var item = panel.achievementItems.Single(i => context.GetValue<string>(i.ContextPath + ".displayName") == merge.Achievement.Name);
+            var item = panel.achievementItems.Single(i => Context.GetValue<string>(i.ContextPath + ".displayName") == merge.Achievement.Name);
             double gold = Play.Data.GetPlayerSoftCurrency(WorldType.First);
             double reward = merge.Achievement.Reward * AchievementManager.Instance.GetRawCurrencyPerSecond();
             Assert.True(reward > 0);
@@ -74,7 +67,7 @@ namespace CityMerge.Tests
             Assert.Equal(new[] { merge.Achievement.Id }, next.Achievement.Prerequisites);
             Assert.Equal(AchievementState.Active, next.State);
             Assert.Equal(10, next.Value);
-            Assert.Equal(next.Achievement.Name, context.GetValue<string>(item.ContextPath + ".displayName"));
+            Assert.Equal(next.Achievement.Name, Context.GetValue<string>(item.ContextPath + ".displayName"));
             Assert.Empty(EngineDriver.Exceptions);
         }
 
@@ -88,18 +81,16 @@ namespace CityMerge.Tests
         {
             Play.Start();
             Merge(1);
-            var navigation = Play.View<MergeCityNavigationController>();
-            var context = (GameDataContext)ContextManager.Inst["gamedata"];
             var player = Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData");
-            Assert.False(context.GetValue<bool>("buttons.sunsetUnlocked"));
+            Assert.False(Context.GetValue<bool>("buttons.sunsetUnlocked"));
             Play.Data.GainExperience(Play.Data.GetExperienceRequired(World.WorldActivationLevel - 1, WorldType.First) - player.GetExperience(WorldType.First), WorldType.First);
             Play.Run(1f);
-            Assert.True(context.GetValue<bool>("buttons.sunsetUnlocked"));
-            Assert.Equal("SUNSET TOWN\nUNLOCKED!", context.GetValue<string>("info.text"));
+            Assert.True(Context.GetValue<bool>("buttons.sunsetUnlocked"));
+            Assert.Equal("SUNSET TOWN\nUNLOCKED!", Context.GetValue<string>("info.text"));
             Play.Click(Play.View<InfoPanelView>().closeButton);
 
             var music = UnityEngine.Object.FindObjectOfType<AudioSource>();
-            Play.Click(navigation.changeSunsetWorldButton);
+            Play.Click(Navigation.changeSunsetWorldButton);
             Assert.Equal(WorldType.Second, World.ActiveWorld);
             Assert.Equal(Play.Data.GetCameraXPosition(WorldType.Second), Camera.main.transform.position.x, 3);
             Assert.Equal("MusicSunsetLand", music.clip.name);
@@ -107,19 +98,19 @@ namespace CityMerge.Tests
 
             var ads = CityMergeServices.GetAdManager();
             Assert.True(ads.CanShowInterstitial());
-            Play.Click(navigation.changeMainWorldButton);
+            Play.Click(Navigation.changeMainWorldButton);
             Assert.Equal(Play.Data.GetCameraXPosition(WorldType.First), Camera.main.transform.position.x, 3);
             Assert.Equal("backgroundMusic", music.clip.name);
             Assert.False(ads.CanShowInterstitial());
-            Assert.Equal("greenlandBonus", context.GetValue<string>("townSwitch"));
+            Assert.Equal("greenlandBonus", Context.GetValue<string>("townSwitch"));
 
             double gold = Play.Data.GetPlayerSoftCurrency(WorldType.First);
-            double perSecond = context.GetNoGoldPerSecond(WorldType.First);
+            double perSecond = Context.GetNoGoldPerSecond(WorldType.First);
             Assert.True(perSecond > 0);
-            navigation.townSwitchBonusButton.onClick.Invoke();
+            Navigation.townSwitchBonusButton.onClick.Invoke();
             Assert.Equal(gold + 20 * perSecond, Play.Data.GetPlayerSoftCurrency(WorldType.First), 6);
             Assert.False(player.NewWorldData[0].HasTownSwitchBonus);
-            Assert.Equal("disableBonus", context.GetValue<string>("townSwitch"));
+            Assert.Equal("disableBonus", Context.GetValue<string>("townSwitch"));
             Assert.Empty(EngineDriver.Exceptions);
         }
 
