@@ -20,8 +20,6 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class GameTests
     {
-        static WGridController Grid { get { return Play.Grid(); } }
-
         static CityIntVector2 Merged
         {
             get { return Play.Data.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.Last(); }
@@ -31,20 +29,20 @@ namespace CityMerge.Tests
         static CityIntVector2[] OpenAndMergeTheTutorialCrates()
         {
             var positions = Play.Data.GetSingleData<TutorialCrates>("Data/tutorial_crates").positions.ToArray();
-            Assert.True(Grid.GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
+            Assert.True(Grid().GetUnlockedCells().Where(c => !positions.Contains(c.coordinate)).All(c => c.isTempLocked));
             Play.Run(3.5f);
-            Assert.Null(Grid.GetEntity(positions[1]));
-            Play.Tap(Grid.GetEntity(positions[0]));
+            Assert.Null(Grid().GetEntity(positions[1]));
+            Play.Tap(Grid().GetEntity(positions[0]));
             Assert.False(Play.DataStore.GetBool("OpenSecondCrate"));
             Play.Run(1.5f);
-            Play.Tap(Grid.GetEntity(positions[1]));
+            Play.Tap(Grid().GetEntity(positions[1]));
             Assert.True(Play.DataStore.GetBool("OpenSecondCrate"));
             Assert.False(Play.DataStore.GetBool("Stepfff"));
-            int level = Grid.GetEntity(positions[1]).building.level;
-            Play.Drag(Grid.GetEntity(positions[0]), positions[1]);
-            Assert.Equal(level + 1, Grid.GetEntity(positions[1]).building.level);
+            int level = Grid().GetEntity(positions[1]).building.level;
+            Play.Drag(Grid().GetEntity(positions[0]), positions[1]);
+            Assert.Equal(level + 1, Grid().GetEntity(positions[1]).building.level);
             Assert.True(Play.DataStore.GetBool("Stepfff"));
-            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            Assert.DoesNotContain(Grid().GetUnlockedCells(), c => c.isTempLocked);
             return positions;
         }
 
@@ -86,7 +84,7 @@ namespace CityMerge.Tests
             Assert.True(Crates().Count > crates);
 
             EngineDriver.SendPause(true);
-            string id = Grid.GetEntity(positions[1]).building.id;
+            string id = Grid().GetEntity(positions[1]).building.id;
             Assert.Contains("\"Stepfff\"", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
             Assert.Contains(id, File.ReadAllText(Path.Combine(data, "Data", "defaultPlayerData.json")));
             return id;
@@ -100,7 +98,7 @@ namespace CityMerge.Tests
         static void CheckRestored(string id)
         {
             Play.Start(tutorialDone: false);
-            Assert.Equal(id, Grid.GetEntity(Merged).building.id);
+            Assert.Equal(id, Grid().GetEntity(Merged).building.id);
             Assert.False(TutorialController.context.HasTrigger("crate_tutorial"));
         }
 
@@ -123,7 +121,7 @@ namespace CityMerge.Tests
         static void CheckGridOpen()
         {
             Play.Start(tutorialDone: false);
-            Assert.DoesNotContain(Grid.GetUnlockedCells(), c => c.isTempLocked);
+            Assert.DoesNotContain(Grid().GetUnlockedCells(), c => c.isTempLocked);
             Play.Tap(Vector3.zero);
             Play.Run(Play.Data.GetSingleData<GameConfig>("Data/gameConfig").crateSpawnTime + 1);
             var crate = Crates().First();

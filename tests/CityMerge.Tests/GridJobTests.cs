@@ -14,8 +14,6 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class GridJobTests
     {
-        static WGridController Grid { get { return Play.Grid(); } }
-
         static GameConfig Config { get { return Play.Data.GetSingleData<GameConfig>("Data/gameConfig"); } }
 
         static int Experience { get { return Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").GetExperience(WorldType.First); } }
@@ -39,8 +37,8 @@ namespace CityMerge.Tests
             Config.maxCrates = 10;
             Play.Run(10 * Config.crateSpawnTime);
             var crates = Crates();
-            Assert.Equal(Grid.GetUnlockedCells().Count, crates.Count);
-            Assert.All(crates, c => Assert.True(Grid.IsCellUnlocked(c.grid.gridPosition)));
+            Assert.Equal(Grid().GetUnlockedCells().Count, crates.Count);
+            Assert.All(crates, c => Assert.True(Grid().IsCellUnlocked(c.grid.gridPosition)));
             Assert.Empty(EngineDriver.Exceptions);
         }
 
@@ -88,33 +86,33 @@ namespace CityMerge.Tests
             var buildings = OnGrid().Where(e => !e.hasCrate).ToList();
             Assert.Equal(8, buildings.Count);
             Assert.Equal(8, Experience);
-            var free = Grid.GetUnlockedCells().Single(c => Grid.GetEntity(c.coordinate) == null).coordinate;
+            var free = Grid().GetUnlockedCells().Single(c => Grid().GetEntity(c.coordinate) == null).coordinate;
 
             var moved = buildings[0];
             var from = moved.grid.gridPosition;
             Play.Drag(moved, free);
-            Assert.Same(moved, Grid.GetEntity(free));
-            Assert.Null(Grid.GetEntity(from));
+            Assert.Same(moved, Grid().GetEntity(free));
+            Assert.Null(Grid().GetEntity(from));
 
             var target = buildings[1].grid.gridPosition;
-            Assert.False(Grid.IsCellUnlocked(new CityIntVector2(0, 1)));
+            Assert.False(Grid().IsCellUnlocked(new CityIntVector2(0, 1)));
             Play.Drag(buildings[2], target);
-            var merged = Grid.GetEntity(target);
+            var merged = Grid().GetEntity(target);
             Assert.Equal("residential_1", merged.building.id);
             Assert.Equal(8 + merged.experience.expGain, Experience);
-            Assert.True(Grid.IsCellUnlocked(new CityIntVector2(0, 1)));
+            Assert.True(Grid().IsCellUnlocked(new CityIntVector2(0, 1)));
             Assert.NotNull(Play.View<NewBuildingPanelView>());
 
             var swapped = buildings[3];
             var swappedFrom = swapped.grid.gridPosition;
             Play.Drag(swapped, target);
-            Assert.Same(swapped, Grid.GetEntity(target));
-            Assert.Same(merged, Grid.GetEntity(swappedFrom));
+            Assert.Same(swapped, Grid().GetEntity(target));
+            Assert.Same(merged, Grid().GetEntity(swappedFrom));
 
-            Assert.False(Grid.IsCellUnlocked(new CityIntVector2(0, 0)));
+            Assert.False(Grid().IsCellUnlocked(new CityIntVector2(0, 0)));
             Play.Drag(swapped, new CityIntVector2(0, 0));
-            Assert.Same(swapped, Grid.GetEntity(target));
-            Assert.Equal(Grid.GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
+            Assert.Same(swapped, Grid().GetEntity(target));
+            Assert.Equal(Grid().GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
 
             Assert.Empty(EngineDriver.Exceptions);
         }

@@ -19,8 +19,6 @@ namespace CityMerge.Tests
     [Collection("engine")]
     public class TownJobTests
     {
-        static WGridController Grid { get { return Play.Grid(); } }
-
         /// <summary>Opens the crates that drop and merges equal buildings until the given number of merges is done.</summary>
         static void Merge(int merges)
         {
