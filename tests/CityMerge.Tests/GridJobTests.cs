@@ -90,9 +90,12 @@ namespace CityMerge.Tests
 
             var moved = buildings[0];
             var from = moved.grid.gridPosition;
-            Play.Drag(moved, free);
+            // let go off the free cell's centre, toward a neighbour, then on the diagonal
+            Play.Drag(moved, free, offset: new Vector3(0.4f * Config.cellSizeX, 0));
             Assert.Same(moved, Grid().GetEntity(free));
             Assert.Null(Grid().GetEntity(from));
+            Play.Drag(buildings[4], from, offset: new Vector3(-0.4f * Config.cellSizeX, 0.4f * Config.cellSizeY));
+            Assert.Same(buildings[4], Grid().GetEntity(from));
 
             var target = buildings[1].grid.gridPosition;
             Assert.False(Grid().IsCellUnlocked(new CityIntVector2(0, 1)));

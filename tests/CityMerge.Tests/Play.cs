@@ -125,12 +125,13 @@ namespace CityMerge.Tests
             Tap(entity.view.view.transform.position);
         }
 
-        public static void Drag(Entity building, CityIntVector2 to, WorldType world = WorldType.First)
+        /// <summary>A building dragged and let go over a cell, offset from its centre.</summary>
+        public static void Drag(Entity building, CityIntVector2 to, WorldType world = WorldType.First, Vector3 offset = default)
         {
             EngineDriver.MousePosition = ScreenOf(building.view.view.transform.position);
             EngineDriver.MouseDown(0);
             Run(0.1f);
-            EngineDriver.MousePosition = ScreenOf(Grid(world).GetCellPosition(to.x, to.y));
+            EngineDriver.MousePosition = ScreenOf(Grid(world).GetCellPosition(to.x, to.y) + offset);
             Run(0.2f);
             EngineDriver.MouseUp(0);
             Run(0.5f);
