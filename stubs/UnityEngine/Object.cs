@@ -104,12 +104,12 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        /// <summary>Depth first; the object itself is always searched, inactive children are skipped.</summary>
-        public T GetComponentInChildren<T>()
+        /// <summary>Depth first; the object itself is always searched, inactive children are skipped unless includeInactive.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             foreach (Component c in components) if (c is T t && !c.destroyed) return t;
             var list = new List<T>();
-            foreach (Transform child in transform.children) Collect(child.gameObject, false, list);
+            foreach (Transform child in transform.children) Collect(child.gameObject, includeInactive, list);
             return list.Count > 0 ? list[0] : default(T);
         }
 

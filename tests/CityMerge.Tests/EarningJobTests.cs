@@ -60,6 +60,9 @@ namespace CityMerge.Tests
                 * SoftCurrencyGenFactory.Instance.GetsoftCurrencyGen(building, WorldType.First) * 0.1f);
             Assert.Equal(gold + offline, Gold);
             Assert.Equal(0, Play.Grid().GetNumEmptyCells());
+            // the restored building keeps its saved id and the crates take the lowest free ones
+            var ids = OnGrid().Concat(OnGrid(WorldType.Second)).Select(e => e.view.entityId).OrderBy(id => id);
+            Assert.Equal(Enumerable.Range(0, ids.Count()), ids);
             Assert.True(Shown<AccumulatedCurrencyPanelView>());
             Assert.Equal("You earned : " + offline, Context.GetValue<string>("accumulated.earned"));
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrataRen.CityMerge.Logging;
 using BrataRen.Framework.DataBinding.Core;
 using BrataRen.Framework.DataBinding.UnityComponents;
 using BrataRen.Framework.Logger;
@@ -79,6 +80,7 @@ namespace CityMerge.Tests
             Fresh.Engine();
             GGLogger.GetLogWriter("NoSuchCategory").Critical("still logged");
             Assert.Contains("[NoSuchCategory] still logged", EngineDriver.Errors);
+            DebugLogging.DebugFormat("{\"gold\":1}"); // braces in a message are text, not a format
         }
     }
 }

@@ -4,6 +4,8 @@ using BrataRen.CityMerge.Data;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using Entitas;
+using Game.Scripts.Controllers.GAchievement;
+using Game.Scripts.Data.GAchievement;
 using UnityEngine;
 using Xunit;
 using static CityMerge.Tests.Play;
@@ -71,6 +73,14 @@ namespace CityMerge.Tests
             Assert.Equal(1 + Play.Data.GetBuildingDataById(box.building.id).expGainOnPurchase, Experience);
             Assert.NotEqual("residential_0", box.building.id);
             Assert.NotNull(Play.View<NewBuildingPanelView>());
+
+            // with better crates bought, the weighted pick still decides the crate's building type
+            Play.Data.GetSingleData<PlayerData>("Data/defaultPlayerData").BetterCrateType = BetterCrateType.TierTwo;
+            Play.Data.GetSingleData<BuildingSpawning>("Data/buildingSpawning").buildings = new[]
+            {
+                new Cargo { weight = 0, type = BuildingType.Residential }, new Cargo { weight = 1, type = BuildingType.Commercial },
+            };
+            Assert.Equal("commercial_1", NextCrate().crate.buildingData.id);
             Assert.Empty(EngineDriver.Exceptions);
         }
 
@@ -114,6 +124,16 @@ namespace CityMerge.Tests
 
             Assert.False(Grid().IsCellUnlocked(new CityIntVector2(0, 0)));
             Play.Drag(swapped, new CityIntVector2(0, 0));
+            Assert.Same(swapped, Grid().GetEntity(target));
+            Assert.Equal(Grid().GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
+
+            // a tap lets a building go on its own cell, which is no move; a temp-locked building does not follow the finger
+            var mover = AchievementManager.Instance.GetAchievement(AchievementType.Move, WorldType.First);
+            double moves = mover.Value;
+            Play.Tap(swapped);
+            Assert.Equal(moves, mover.Value);
+            Grid().Cells.Single(c => c.coordinate == target).isTempLocked = true;
+            Play.Drag(swapped, swappedFrom);
             Assert.Same(swapped, Grid().GetEntity(target));
             Assert.Equal(Grid().GetCellPosition(target.x, target.y), swapped.view.view.transform.position);
 

@@ -88,7 +88,7 @@ namespace BrataRen.CityMerge
                 }
             }
 
-            LockId(id);
+            LockId(entity.view.entityId);
 
             // Passing false lets a caller add many entities and then save once with
             // PersistMapChanges.

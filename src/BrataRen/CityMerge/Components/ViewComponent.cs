@@ -127,15 +127,15 @@ namespace BrataRen.CityMerge.Components
         }
 
         /// <summary>
-        /// Reuses the first ParticleSystem under the view or requests partyNotes from the pool,
-        /// then parents it to the view at the view's position. The start alpha is 255 for true and
+        /// Reuses the first ParticleSystem under the view, a deactivated one too, or requests
+        /// partyNotes from the pool, then parents it to the view at the view's position. The start alpha is 255 for true and
         /// 60 for false, so false dims the notes but does not hide them.
         /// </summary>
         public void SetPlayNode(bool value)
         {
-            var playNode = view.GetComponentInChildren<ParticleSystem>() == null ? 
+            var playNode = view.GetComponentInChildren<ParticleSystem>(true) == null ? 
                             ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject("partyNotes"): 
-                            view.GetComponentInChildren<ParticleSystem>().gameObject;
+                            view.GetComponentInChildren<ParticleSystem>(true).gameObject;
             playNode.transform.SetParent(view.transform);
             playNode.transform.position = playNode.transform.parent.position;
             playNode.SetActive(true);

@@ -179,17 +179,17 @@ namespace BrataRen.CityMerge.Controllers {
 			numWeight = 0;
 			for (int i = 0; i < this.buildingSpawning.buildings.Length; i++) {
 				numWeight += buildingSpawning.buildings[i].weight;
-				if (dataProvider.HasPurchasedTierTwoBetterCratesIncrease()) {
+				if (numWeight > weight && dataProvider.HasPurchasedTierTwoBetterCratesIncrease()) {
 					var buildingTierTwo = dataProvider.GetBuildingDataByTypeAndLevel(this.buildingSpawning.buildings[i].type, _world.Type, 1);
 					buildingTierTwo.worldType = _world.Type;
 					return buildingTierTwo;
 				}
-				if (dataProvider.HasPurchasedTierThreeBetterCratesIncrease()) {
+				if (numWeight > weight && dataProvider.HasPurchasedTierThreeBetterCratesIncrease()) {
 					var buildingTierThree = dataProvider.GetBuildingDataByTypeAndLevel(this.buildingSpawning.buildings[i].type, _world.Type, 2);
 					buildingTierThree.worldType = _world.Type;
 					return buildingTierThree;
 				}
-				if (dataProvider.HasPurchasedTierFourBetterCratesIncrease()) {
+				if (numWeight > weight && dataProvider.HasPurchasedTierFourBetterCratesIncrease()) {
 					var buildingTierFour = dataProvider.GetBuildingDataByTypeAndLevel(this.buildingSpawning.buildings[i].type, _world.Type, 3);
 					buildingTierFour.worldType = _world.Type;
 					return buildingTierFour;

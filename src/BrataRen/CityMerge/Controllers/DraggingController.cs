@@ -142,8 +142,10 @@ namespace BrataRen.CityMerge.Controllers {
 				return false;
 			}
 
-			if (selectedObject != null && _world.GridController.IsCellTempLocked(selectedObject.grid.gridPosition))
+			if (selectedObject != null && _world.GridController.IsCellTempLocked(selectedObject.grid.gridPosition)) {
+				selectedObject = null;
 				return false;
+			}
 
 			if (selectedObject != null) {
 				selectedObject.view.SetSpriteRendererSortLayer(20);

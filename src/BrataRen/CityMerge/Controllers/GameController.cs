@@ -53,7 +53,7 @@ namespace BrataRen.CityMerge.Controllers {
 
             var isTempLocked = gridController.IsCellTempLocked(cell.coordinate.x, cell.coordinate.y);
 
-            if (isTempLocked)
+            if (isTempLocked || gridController.GetEntity(cell.coordinate) == entity)
             {
                 gridController.PositionEntity(entity, true);
                 return false;

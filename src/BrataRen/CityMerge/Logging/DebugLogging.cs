@@ -9,7 +9,7 @@ namespace BrataRen.CityMerge.Logging{
 		public DebugLogging (){}
 
 		public static void DebugFormat(string log){
-			GGLogger.GetLogWriter ("Global").Debug (string.Format (log));
+			GGLogger.GetLogWriter ("Global").Debug (log);
 		}
 	}
 }

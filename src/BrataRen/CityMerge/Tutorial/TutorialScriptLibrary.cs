@@ -91,8 +91,8 @@ namespace BrataRen.CityMerge.Tutorial
                 var potentialSpawnPoint = crateSpawnController.GetFreeSpawnPoint(new CityIntVector2(1, 1));
                 if (gridController.IsValidX(potentialSpawnPoint.x, 1) && gridController.IsValidY(potentialSpawnPoint.y, 1) && isAvailable && !uiNavigationController.IsShowingPanel())
                 {
-                    CrateSpawnController.Pause = true;
                     TriggerTutorial();
+                    CrateSpawnController.Pause = tutorialController != null;
                 }
             }
         }

@@ -86,13 +86,17 @@ namespace Game.Scripts.Controllers.GAchievement
                         break;
                     case AchievementType.Having:
                         
+                        var havingCounter = 0;
                         foreach (var playerBuilding in data.NewWorldData[(int)controller.Achievement.World].Buildings)
                         {
                             if (playerBuilding.BuildingId == "residential_39")
                             {
-                                Update(controller.Achievement.Type, controller.Achievement.World, 1, "NOT NATIVE");
+                                havingCounter++;
                             }
                         }
+                        havingCounter -= (int)controller.Value;
+                        havingCounter = havingCounter < 0 ? 0 : havingCounter;
+                        Update(controller.Achievement.Type, controller.Achievement.World, havingCounter, "NOT NATIVE");
 
                         break;
 
@@ -218,7 +222,8 @@ namespace Game.Scripts.Controllers.GAchievement
 
                 foreach (var startingAchievement in achievements)
                 {
-                    if (!startingAchievement.Prerequisites.Contains(achievement.Achievement.Id))
+                    if (!startingAchievement.Prerequisites.Contains(achievement.Achievement.Id) ||
+                        Controllers.Any(c => c.Achievement.Id == startingAchievement.Id))
                         continue;
 
                     if (startingAchievement.Type == achievement.Achievement.Type)
