@@ -29,8 +29,8 @@ public class GridCellController : MonoBehaviour
         unlockedCellRenderer.gameObject.SetActive(isUnlocked);
         lockedCellRenderer.gameObject.SetActive(!isUnlocked);
 
-        highlightRenderer.gameObject.SetActive(!isUnlocked);
-        mergeHighlight.gameObject.SetActive(!isUnlocked);
+        highlightRenderer.gameObject.SetActive(false);
+        mergeHighlight.gameObject.SetActive(false);
 
         if (triggerFX)
         {

@@ -370,6 +370,7 @@ namespace BrataRen.CityMerge.Controllers
                     else
                     {
                         totalEarnedAccumulated = amount;
+                        World.WorldChangeEventHandler -= OnWorldChange;
                         World.WorldChangeEventHandler +=
                             OnWorldChange;
                     }

@@ -57,7 +57,7 @@ namespace BrataRen.CityMerge.Controllers
 
             float cameraXPos = dataProvider.GetCameraXPosition(World.ActiveWorld);
             float cameraYPos = dataProvider.GetCameraYPosition(World.ActiveWorld);
-            LeanTween.value(currYPos, cameraYPos, dataProvider.GetSingleData<GameConfig>("Data/gameConfig").cameraZoomOutTime).setOnUpdate(
+            LeanTween.value(mainCamera.gameObject, currYPos, cameraYPos, dataProvider.GetSingleData<GameConfig>("Data/gameConfig").cameraZoomOutTime).setOnUpdate(
                 delegate (float value)
                 {
                     mainCamera.transform.position = new Vector3(cameraXPos, value, mainCamera.transform.position.z);

@@ -12,12 +12,12 @@ namespace BrataRen.CityMerge.UI.Views
         public Button doubleOfflineGainRewardedButton;
         public void BindOnCloseButton(UnityAction callback)
         {
-            AudioController.Inst.PlayEffect("buttonClicked");
+            closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect("buttonClicked"));
             closeButton.onClick.AddListener(callback);
         }
         public void BindOnRewardedButton(UnityAction callback)
         {
-            AudioController.Inst.PlayEffect("buttonClicked");
+            doubleOfflineGainRewardedButton.onClick.AddListener(() => AudioController.Inst.PlayEffect("buttonClicked"));
             doubleOfflineGainRewardedButton.onClick.AddListener(callback);
         }
     }

@@ -32,6 +32,11 @@ namespace BrataRen.CityMerge.UI.Views
             sunsetCrate.SetActive(false);
         }
 
+        void OnDestroy()
+        {
+            World.WorldChangeEventHandler -= OnWorldChange;
+        }
+
         void OnWorldChange(WorldType oldtype)
         {
             bool daySelected = World.ActiveWorld == WorldType.First;

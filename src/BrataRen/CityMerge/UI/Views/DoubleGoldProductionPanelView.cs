@@ -29,14 +29,14 @@ namespace BrataRen.CityMerge.UI.Views
 
 		public void BindOnCloseButton(UnityAction callback)
 		{
-			AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f);
+			closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f));
 			closeButton.onClick.AddListener(callback);
 
 		}
 
 		public void BindOnRewardedButton(UnityAction callback)
 		{
-			AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f);
+			doubleProductionRewardedButton.onClick.AddListener(() => AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f));
 			doubleProductionRewardedButton.onClick.AddListener (callback);
 		}
 

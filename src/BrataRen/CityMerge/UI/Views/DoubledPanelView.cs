@@ -11,7 +11,7 @@ namespace BrataRen.CityMerge.UI.Views
 
 		public void BindOnCloseButton(UnityAction callback)
 		{
-			AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f);
+			closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect ("buttonClicked", false, 1.0f, 1.0f));
 			closeButton.onClick.AddListener(callback);
 		}
 

@@ -14,13 +14,13 @@ namespace BrataRen.CityMerge.UI.Views
 
         public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(() => AudioController.inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             closeButton.onClick.AddListener(callback);
         }
 
         public void BindOnPurchaseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            purchaseButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             purchaseButton.onClick.AddListener(callback);
         }
 

@@ -27,13 +27,13 @@ namespace BrataRen.CityMerge.UI.Views
 
         public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             closeButton.onClick.AddListener(callback);
         }
 
         public void BindOnRewardedButton(UnityEngine.Events.UnityAction callback)
         {            
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);            
+            fasterCratesRewardedButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             fasterCratesRewardedButton.onClick.AddListener(callback);
         }
 		

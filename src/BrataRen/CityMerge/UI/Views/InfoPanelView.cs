@@ -14,7 +14,7 @@ namespace BrataRen.CityMerge.UI.Views
 
         public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             closeButton.onClick.AddListener(callback);
         }
     }

@@ -26,13 +26,13 @@ namespace BrataRen.CityMerge.UI.Views
 
 		public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             closeButton.onClick.AddListener(callback);
         }
 
         public void BindOnRewardedButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            rewardedButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             rewardedButton.onClick.AddListener(callback);
         }		
 	}

@@ -28,19 +28,19 @@ namespace BrataRen.CityMerge.UI.Views
 
         public void BindOnCloseButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            closeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             closeButton.onClick.AddListener(callback);
         }
 
         public void BindOnLikeButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            likeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             likeButton.onClick.AddListener(callback);
         }
 
         public void BindOnUnlikeButton(UnityEngine.Events.UnityAction callback)
         {
-            AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED);
+            unlikeButton.onClick.AddListener(() => AudioController.Inst.PlayEffect(AudioEvents.BUTTON_CLICKED));
             unlikeButton.onClick.AddListener(callback);
         }
     }
