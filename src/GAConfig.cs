@@ -46,7 +46,7 @@ public class GAConfig
 
 	public string							AttributionEndPoint {
 		get {
-			return AnalyticsEndpoint + "/" + "id-mapping";
+			return AnalyticsEndpoint + "id-mapping";
 		}
 	}
 

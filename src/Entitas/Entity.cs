@@ -366,10 +366,11 @@ namespace Entitas {
                 throw new EntityIsNotRetainedByOwnerException(this, owner);
             }
 
+            _toStringCache = null;
+
             // OnEntityReleased fires only when the last owner lets go, e.g. after Retain(a),
             // Retain(b) and Release(a) nothing fires, and Release(b) raises it.
             if(owners.Count == 0) {
-                _toStringCache = null;
                 if(OnEntityReleased != null) {
                     OnEntityReleased(this);
                 }

@@ -9,6 +9,7 @@ using BrataRen.CityMerge.UI;
 using BrataRen.CityMerge.UI.Views;
 using BrataRen.CityMerge.WorldArea;
 using BrataRen.Framework.ConfigABTest;
+using BrataRen.Framework.Notification;
 using BrataRen.Framework.Notification.Adapter;
 using BrataRen.Framework.Services.Store;
 using BrataRen.Framework.Services.UserService;
@@ -136,6 +137,8 @@ namespace CityMerge.Tests
             Assert.Equal(7200000L, scheduled[NotificationIdList.MaxGoldAway].delay);
             int emptyCells = Play.Grid(WorldType.First).GetNumEmptyCells() + Play.Grid(WorldType.Second).GetNumEmptyCells();
             Assert.Equal(emptyCells * 10000L, scheduled[NotificationIdList.LandFull].delay);
+            Play.Service<INotification>().Cancel(NotificationIdList.LandFull);
+            Assert.False(scheduled.ContainsKey(NotificationIdList.LandFull));
             EngineDriver.SendPause(false);
 
             // The debug panel lists SROptions' public methods and invokes the one tapped on its instance.

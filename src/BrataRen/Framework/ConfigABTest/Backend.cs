@@ -99,6 +99,7 @@ namespace BrataRen.Framework.ConfigABTest {
 			} else {
 				reject(new Exception(www.error));
 			}
+			www.Dispose();
 		}
 	}
 }

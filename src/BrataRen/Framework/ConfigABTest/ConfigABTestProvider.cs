@@ -31,6 +31,7 @@ namespace BrataRen.Framework.ConfigABTest
 		public ConfigABTestProvider(ConfigABTestConfig config, 
 			IUserService userProvider, IDataStore multiBackendDatabase, Action success, 
 			Action<Exception> fail, Action<float> progress = null) {
+			ValidatePackageConfig(config);
 			// These are static fields, so a second provider overwrites the first one's settings.
 			// They must be set before Initialize runs.
 			ConfigABTestUtil.userProvider = userProvider;

@@ -84,7 +84,8 @@ namespace BrataRen.Framework.Pooling{
             }
             // Unity defers these destroys to the end of the frame; clearing the list drops the
             // references right away.
-            GameObject.Destroy(parent.gameObject);
+            if (parent != null)
+                GameObject.Destroy(parent.gameObject);
             pool.Clear();
         }
     }

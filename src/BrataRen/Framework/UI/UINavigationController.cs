@@ -151,6 +151,10 @@ namespace BrataRen.Framework.UI
 			{
 				if (top.alwaysShow) return;
 
+				var c = GetController(top.viewId);
+				if (c != null) {
+					c.OnViewDisappear ();
+				}
 				AddViewInTransition(top);
 				transitionController.TransitionOutView (top, OnTransitionOutComplete);
 				navigationViews.RemoveAt(navigationViews.Count - 1);

@@ -39,8 +39,10 @@ public static class HTTPAdapter
 
 	static IEnumerator Request(string url, byte[] postData, Action onSuccess, Action onFailure) {
 		WWW www = new WWW(url, postData);
+		float timer = 0;
 
-		while (!www.isDone) {
+		while (!www.isDone && timer < TIMEOUT) {
+			timer += Time.unscaledDeltaTime;
 			yield return null;
 		}
 
@@ -50,6 +52,7 @@ public static class HTTPAdapter
 			Debug.LogWarning("[GA, HTTP] There was an error sending event, event will be buffered in local storage. Details: " + www.error + " Code: " + GetStatusCode(www));
 			onFailure();
 		}
+		www.Dispose();
 	}
 
 	private static int GetStatusCode(WWW www) {
