@@ -128,8 +128,8 @@ namespace BrataRen.CityMerge.Components
 
         /// <summary>
         /// Reuses the first ParticleSystem under the view, a deactivated one too, or requests
-        /// partyNotes from the pool, then parents it to the view at the view's position. The start alpha is 255 for true and
-        /// 60 for false, so false dims the notes but does not hide them.
+        /// partyNotes from the pool, then parents it to the view at the view's position. The start
+        /// alpha is 255 for true and 60 for false, so false dims the notes but does not hide them.
         /// </summary>
         public void SetPlayNode(bool value)
         {
