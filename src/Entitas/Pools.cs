@@ -23,9 +23,7 @@ namespace Entitas {
         }
 
         public static Pool CreatePool(string poolName, int totalComponents, string[] componentNames, Type[] componentTypes) {
-            var pool = new Pool(totalComponents, 0, new PoolMetaData(poolName, componentNames, componentTypes));
-
-            return pool;
+            return new Pool(totalComponents, 0, new PoolMetaData(poolName, componentNames, componentTypes));
         }
     }
 }

@@ -148,7 +148,7 @@ namespace BrataRen.CityMerge
 
 		static IAdvertising InitAdProvider()
 		{
-			return new MoPubAdapter( idMap: MoPubAdConfig.IDs, bannerType: "BANNER", autoRefresh: true, interstitialTypes: new[] { "INTERSTITIAL" }, debugModeArgs: MoPubAdConfig.TestMode );
+			return new MoPubAdapter( idMap: MoPubAdConfig.IDs, bannerType: "BANNER", autoRefresh: true, interstitialTypes: new[] { "INTERSTITIAL" }, testMode: MoPubAdConfig.TestMode );
 		}
 
 		/// <summary>

@@ -39,10 +39,9 @@ namespace BrataRen.Framework.ConfigABTest {
 		/// <param name="postData">Post data.</param>
 		protected IPromise<string> Request(string url, byte[] postData = null) {
 			_timer = 0;
-			Promise<string> p = new Promise<string>((resolve, reject) => {
+			return new Promise<string>((resolve, reject) => {
 				SceneAttachment.AttachCoroutine(Connect(url, resolve, reject, postData));
 			});
-			return p;
 		}
 
 		/// <summary>
@@ -51,12 +50,11 @@ namespace BrataRen.Framework.ConfigABTest {
 		/// <returns>Promise.</returns>
 		protected IPromise<string> Ping() {
 			_timer = 0;
-			Promise<string> p = new Promise<string>((resolve, reject) => {
+			return new Promise<string>((resolve, reject) => {
 				// A ping is a GET to the A/B test endpoint stored in ConfigABTestUtil. Its
 				// response text is resolved like any other request.
 				SceneAttachment.AttachCoroutine(Connect(ConfigABTestUtil.abtestEP, resolve, reject));
 			});
-			return p;
 		}
 
 		/// <summary>

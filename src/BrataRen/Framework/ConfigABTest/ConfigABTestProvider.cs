@@ -125,10 +125,10 @@ namespace BrataRen.Framework.ConfigABTest
 			}
 		}
 
-		void Fail(System.Exception message) {
-			UnityEngine.Debug.Log ("internal: " + message.Message);
+		void Fail(System.Exception exception) {
+			UnityEngine.Debug.Log ("internal: " + exception.Message);
 			if (_fail != null) {
-				_fail (message);
+				_fail (exception);
 			}
 		}
 		

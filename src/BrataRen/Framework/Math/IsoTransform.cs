@@ -128,8 +128,7 @@ namespace BrataRen.Framework.Math{
 			// mGlobalTileSize.
 			float l_GlobalTileSizeByTileSize = mInverseGlobalTileSizeByTileSize * UnityEngine.Mathf.Sqrt(2);
 			float l_tmp = mInverseGlobalTileSizeByTileSizeByViewAngle * UnityEngine.Mathf.Sqrt(2);
-			float l_ret = (l_GlobalTileSizeByTileSize * l_tmp)/ UnityEngine.Mathf.Sqrt((l_tmp*isodx*(l_tmp*isodx) + l_GlobalTileSizeByTileSize*isody*(l_GlobalTileSizeByTileSize*isody))) * serverLen;
-			return l_ret;
+			return (l_GlobalTileSizeByTileSize * l_tmp)/ UnityEngine.Mathf.Sqrt((l_tmp*isodx*(l_tmp*isodx) + l_GlobalTileSizeByTileSize*isody*(l_GlobalTileSizeByTileSize*isody))) * serverLen;
 		}
 
 		public UnityEngine.Vector2 serverToIsoCoords(float x, float y)

@@ -70,7 +70,7 @@ namespace BrataRen.Framework.Pooling{
         /// </summary>
         GameObject CreateClone ()
         {
-            var go = GameObject.Instantiate (prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var go = GameObject.Instantiate (prefab, Vector3.zero, Quaternion.identity);
             go.transform.SetParent (parent);
             go.SetActive (false);
             return go;

@@ -23,12 +23,12 @@ namespace BrataRen.Framework.Services.Advertising
 		Action<bool> onRewardedClosed;
 		bool rewardEarned;
 
-		public MoPubAdapter(Dictionary<string, string> idMap, string bannerType, bool autoRefresh, string[] interstitialTypes, bool debugModeArgs, string rewardedType = "REWARDED_VIDEO")
+		public MoPubAdapter(Dictionary<string, string> idMap, string bannerType, bool autoRefresh, string[] interstitialTypes, bool testMode, string rewardedType = "REWARDED_VIDEO")
 		{
 			bannerUnit = idMap[bannerType];
 			interstitialUnits = interstitialTypes.Select(type => idMap[type]).ToArray();
 			rewardedUnit = idMap[rewardedType];
-			testMode = debugModeArgs;
+			this.testMode = testMode;
 		}
 
 		public void RegisterProvider(AnalyticsService provider)

@@ -68,21 +68,21 @@ namespace BrataRen.Framework.Services.Analytics{
 		public override void AddConfigFromContext (string key, Func<string> data) {
 		}
 
-		private void OnAdjustSessionSuccessDelegate (AdjustSessionSuccess obj) {
+		private void OnAdjustSessionSuccessDelegate (AdjustSessionSuccess sessionSuccess) {
 			GetLogger().Debug("We got adjust adid via session. Publishing event through proxy.");
-			service.PublishEvent(new AdjustAttributionEvent(obj.Adid));
+			service.PublishEvent(new AdjustAttributionEvent(sessionSuccess.Adid));
 		}
 
-		private void OnAdjustSessionFailureDelegate(AdjustSessionFailure obj){
+		private void OnAdjustSessionFailureDelegate(AdjustSessionFailure sessionFailure){
 			GetLogger().Debug("Ad ID cannot be retrieved because session failed.");
 		}
 
-		private void OnAdjustEventSuccessDelegate (AdjustEventSuccess obj) {
+		private void OnAdjustEventSuccessDelegate (AdjustEventSuccess eventSuccess) {
 			GetLogger().Debug("We got adjust adid via event. Publishing event through proxy.");
-			service.PublishEvent(new AdjustAttributionEvent(obj.Adid));
+			service.PublishEvent(new AdjustAttributionEvent(eventSuccess.Adid));
 		}
 
-		private void OnAdjustEventFailureDelegate(AdjustEventFailure obj){
+		private void OnAdjustEventFailureDelegate(AdjustEventFailure eventFailure){
 			GetLogger().Debug("Ad ID cannot be retrieved because event failed.");
 		}
 

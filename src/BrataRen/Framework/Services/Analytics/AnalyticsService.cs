@@ -92,9 +92,9 @@ namespace BrataRen.Framework.Services.Analytics{
 		public object CreateServerRevenueEvent (string i_implementation, int i_amount, Dictionary<string, string> i_parameters = null) {
 			object createdEvent = null;
 			if (!String.IsNullOrEmpty (i_implementation)) {
-				AnalyticsImplementationAbstract analyticsImplementations = GetImplementationById (i_implementation);
-				if (analyticsImplementations != null) {
-					createdEvent = analyticsImplementations.CreateServerRevenueEvent (i_amount, i_parameters);
+				AnalyticsImplementationAbstract implementation = GetImplementationById (i_implementation);
+				if (implementation != null) {
+					createdEvent = implementation.CreateServerRevenueEvent (i_amount, i_parameters);
 				}
 			}
 			return createdEvent;

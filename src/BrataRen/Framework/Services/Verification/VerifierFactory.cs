@@ -29,7 +29,7 @@ namespace BrataRen.Framework.Services.Verification
 
 	class ReceiptVerifier : IVerifier
 	{
-		// Redacted-style placeholder host; UNITY_HOST_MAP points it at a verification server.
+		// Placeholder host of the receipt verification server.
 		const string API_URL = "https://verification.example/verify";
 
 		class Answer

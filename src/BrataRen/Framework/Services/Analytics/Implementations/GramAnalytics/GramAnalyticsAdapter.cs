@@ -68,7 +68,7 @@ namespace BrataRen.Framework.Services.Analytics.Implementations.GramAnalytics{
 				IDataStore db = service.GetDB ();
 				if (!db.GetBool (ATTRIBUTION_SENT_DB_KEY, false)) {
 					GA.TrackAttribution (((AdjustAttributionEvent)e).adId);
-					((IWDataStore)db).SetBool (ATTRIBUTION_SENT_DB_KEY, true, false);
+					db.SetBool (ATTRIBUTION_SENT_DB_KEY, true, false);
 				} else {
 					GetLogger ().Debug ("Adjust attribution sent previously. Skipping resending.");
 				}

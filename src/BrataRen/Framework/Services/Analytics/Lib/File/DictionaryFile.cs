@@ -43,7 +43,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
         private Dictionary<string, string> _dataDict;
 
         /* Single access control mechanism. */
-        private Semaphore threadPool;
+        private Semaphore semaphore;
         
         /// <param name="fileName">File name.</param>
         /// <param name="signatureFileName">Signature file name.</param>
@@ -52,7 +52,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
         {
             // A one-slot semaphore, which is not reentrant. PutData and Remove therefore release
             // it before calling Write, since Write waits on the same semaphore.
-            threadPool = new Semaphore(1, 1);
+            semaphore = new Semaphore(1, 1);
             
             /* Parsing constructor arguments. */
             _filePath = Application.persistentDataPath + "/" + fileName;
@@ -81,7 +81,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
             // On first launch, the reader constructors create both files empty, so both first
             // reads return null. The hash of salt + salt is then compared with a null signature,
             // the result is false, and the dictionary starts empty.
-            threadPool.WaitOne();
+            semaphore.WaitOne();
 
             StringBuilder _hashInput = new StringBuilder();
             bool isFileValid;
@@ -161,7 +161,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
             // parsed is replaced by an empty dictionary.
             if (isFileValid)
             {
-                threadPool.Release();
+                semaphore.Release();
                 return;
             }
 
@@ -169,7 +169,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
             
             _dataDict = new Dictionary<string, string>();
             
-            threadPool.Release();
+            semaphore.Release();
         }
                
         public bool HasKey(string key)
@@ -257,10 +257,10 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
         /// </summary>
         public void Remove(string key)
         {
-	        threadPool.WaitOne ();
+	        semaphore.WaitOne ();
             if (_dataDict.ContainsKey(key))	
                 _dataDict.Remove(key);
-            threadPool.Release ();
+            semaphore.Release ();
 
             /* Forcing data storage. */
             Write();
@@ -273,14 +273,14 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
         /// </summary>
         private void PutData(string key, string val, bool flush)
         {
-            threadPool.WaitOne();
+            semaphore.WaitOne();
             
             if (_dataDict.ContainsKey(key))
                 _dataDict.Remove(key);
             
             _dataDict.Add(key, val);  
 
-            threadPool.Release();
+            semaphore.Release();
             
             if (flush) 
                 Write();
@@ -293,7 +293,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
         /// </summary>
         public void Write()
         {
-            threadPool.WaitOne();
+            semaphore.WaitOne();
 
             StringBuilder _hashInput = new StringBuilder();
             EncryptedLocalWriter dictionaryFileWriter = null;
@@ -365,7 +365,7 @@ namespace BrataRen.Framework.Services.Analytics.Lib.File
             
             // Every exception above is caught, so this Release always runs and later callers are
             // not left waiting.
-            threadPool.Release();
+            semaphore.Release();
         }
     }
 }
