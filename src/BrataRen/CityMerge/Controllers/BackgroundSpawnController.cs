@@ -343,7 +343,7 @@ namespace BrataRen.CityMerge.Controllers
                     amount += givenAmount;
                 }
 
-                amount *= 0.10000000149011612;
+                amount *= 0.1f;
 
                 dataProvider.AddSoftCurrency((long) amount, _world.Type);
                 

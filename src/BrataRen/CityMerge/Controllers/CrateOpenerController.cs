@@ -77,11 +77,11 @@ namespace BrataRen.CityMerge.Controllers
 
                     if (entity.hasMysteryBox)
                     {
-                        var medalPanel = _world.NavigationController
+                        var mysteryBoxPanel = _world.NavigationController
                                                              .GetController<MysteryBoxPanelController>();
-                        medalPanel.PassBuildingEntity(entity, _world.Type);
+                        mysteryBoxPanel.PassBuildingEntity(entity, _world.Type);
                         _world.NavigationController.PushView("mystery_panel");
-                        medalPanel.SetCallBack(OpenCrateAndShowBuilding);
+                        mysteryBoxPanel.SetCallBack(OpenCrateAndShowBuilding);
                         
                         AchievementManager.Instance.Update(AchievementType.UnboxMystery, _world.Type);
                     }

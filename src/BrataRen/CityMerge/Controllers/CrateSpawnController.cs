@@ -55,12 +55,12 @@ namespace BrataRen.CityMerge.Controllers {
 				return;
 			}
 
-			bool hasPurchasedCoinsIncrease = dataProvider.HasPurchasedDropIncrease();
-			float crateSpawnTime = hasPurchasedCoinsIncrease ? gameConfig.crateSpawnTime / 2 : gameConfig.crateSpawnTime;
+			bool hasPurchasedDropIncrease = dataProvider.HasPurchasedDropIncrease();
+			float crateSpawnTime = hasPurchasedDropIncrease ? gameConfig.crateSpawnTime / 2 : gameConfig.crateSpawnTime;
 
 			bool fasterCratesActive = false;
 			if (_world.Type == WorldType.Second) {
-				fasterCratesActive = _fasterCratesController.remainingTime > 0 ? true : false;
+				fasterCratesActive = _fasterCratesController.remainingTime > 0;
 				crateSpawnTime = fasterCratesActive ? crateSpawnTime / 2 : crateSpawnTime;
 			}
 			if (timeCounter > crateSpawnTime) {

@@ -105,9 +105,9 @@ namespace BrataRen.CityMerge.Controllers {
 
 
 		void UpdateGridHighlightPosition() {
-			Vector3 screenPos = GetMouseTerrainPos();
+			Vector3 mouseWorldPosition = GetMouseTerrainPos();
 
-			Cell cell = _world.GridController.GetNerbyCell(screenPos);
+			Cell cell = _world.GridController.GetNerbyCell(mouseWorldPosition);
 			if (cell != lastCellDrag) {
 				cell.view.GetComponent<GridCellController>().OnDragEnter();
 				mergeHighlightController.HighlightMerges(selectedObject);
@@ -157,11 +157,11 @@ namespace BrataRen.CityMerge.Controllers {
 
 		Entity GetInputTarget() {
 
-			int layerMask = 1 << LayerMask.NameToLayer("Buildings");
-			int layerMask2 = 1 << LayerMask.NameToLayer("DragLayer");
+			int buildingsLayerMask = 1 << LayerMask.NameToLayer("Buildings");
+			int dragLayerMask = 1 << LayerMask.NameToLayer("DragLayer");
 
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-			RaycastHit[] hits = Physics.RaycastAll(ray, Mathf.Infinity, layerMask | layerMask2);
+			RaycastHit[] hits = Physics.RaycastAll(ray, Mathf.Infinity, buildingsLayerMask | dragLayerMask);
 
 			foreach (string layer in layerPriority)
 				for (int i = 0; i < hits.Length; i++) {

@@ -101,9 +101,9 @@ namespace BrataRen.CityMerge.Tutorial
         {
             if (!database.GetBool("Stepfff", false))
             {
-                ((IWDataStore)database).SetBool("OpenSecondCrate", false);
-                ((IWDataStore)database).SetBool("Welcome", false);
-                ((IWDataStore)database).SetBool("TapUICrate", false);
+                database.SetBool("OpenSecondCrate", false);
+                database.SetBool("Welcome", false);
+                database.SetBool("TapUICrate", false);
             }
         }
         
@@ -147,14 +147,14 @@ namespace BrataRen.CityMerge.Tutorial
 
             else if (tutorial.Equals("OpenSecondCrate_completed") && !database.GetBool("OpenSecondCrate"))
             {
-                ((IWDataStore)database).SetBool("OpenSecondCrate", true);
+                database.SetBool("OpenSecondCrate", true);
             }
 
             else if (tutorial.Equals("Stepfff_completed") && !database.GetBool("Stepfff"))
             {
                 Debug.Log ("******");
-                ((IWDataStore)database).SetBool("Stepfff", true);
-                ((IWDataStore)database).SetBool("Welcome", true);
+                database.SetBool("Stepfff", true);
+                database.SetBool("Welcome", true);
                 foreach (var cell in gridController.GetUnlockedCells())
                 {
                     cell.isTempLocked = false;
@@ -166,7 +166,7 @@ namespace BrataRen.CityMerge.Tutorial
             else if (tutorial.Equals("TapUICrate_completed"))
             {
                 TutorialController.context.RemoveTrigger("crate_ui_tutorial");
-                ((IWDataStore)database).SetBool("TapUICrate", true);
+                database.SetBool("TapUICrate", true);
                 CityMergeServices.GetAdManager().ShowBanner();
                 if (CurrencyShopPanelController != null)
                 {
@@ -180,7 +180,7 @@ namespace BrataRen.CityMerge.Tutorial
             {
 
                 TutorialController.context.RemoveTrigger("shop_tutorial");
-                ((IWDataStore)database).SetBool("Shop", true);
+                database.SetBool("Shop", true);
                 BottomPanelController.UpdateAchievementButton(true);
                 mergeCityNavigationController.RestartCoolDown();
                 gameDataContext.UpdateRemoveAdsButton();

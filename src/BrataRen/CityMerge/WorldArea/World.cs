@@ -167,11 +167,11 @@ namespace BrataRen.CityMerge.WorldArea
                     if (!isSunsetUnlock)
                     {
 
-                        ((IWDataStore)dataStore).SetBool("isSunsetUnlock", true);
+                        dataStore.SetBool("isSunsetUnlock", true);
 
                         Debug.Log("1111111---* true");
-                        ((IWDataStore)dataStore).SetBool("showSunsetButtonArrow", true);
-                        ((IWDataStore)dataStore).SetBool("dontShowFasterCratesIAP", true);
+                        dataStore.SetBool("showSunsetButtonArrow", true);
+                        dataStore.SetBool("dontShowFasterCratesIAP", true);
 
                         _gameDataContext.UpdateSunsetButtonAnimation(true);
                         _gameDataContext.SetInfoPopup("NEW AREA", "SUNSET TOWN\nUNLOCKED!", "onSunset");
