@@ -27,9 +27,9 @@ namespace BrataRen.CityMerge.UI
                 string[] split = ContextPath.Split('.');
                 string id = split[split.Length - 1];
 
-                int outt = -1;
-                int.TryParse(id, out outt);
-                return outt;
+                int parsedId = -1;
+                int.TryParse(id, out parsedId);
+                return parsedId;
             }
         }
 

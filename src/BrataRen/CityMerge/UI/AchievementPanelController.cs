@@ -144,10 +144,10 @@ namespace BrataRen.CityMerge.UI
                 _gameDataContext.SetValue(CONTEXT_BASE + "." + i + ".descriptionName",
                     achievement.Description);
 
-                var stringValue = achievement.Reward * currencyPerSecond;
-                double doubleValue = stringValue;
-                var sufixString = Utils.GetFormattedValue(doubleValue, ref stringValue);
-                _gameDataContext.SetValue(CONTEXT_BASE + "." + i + ".reward", stringValue.ToString("#.##") + sufixString);
+                var rewardValue = achievement.Reward * currencyPerSecond;
+                double doubleValue = rewardValue;
+                var sufixString = Utils.GetFormattedValue(doubleValue, ref rewardValue);
+                _gameDataContext.SetValue(CONTEXT_BASE + "." + i + ".reward", rewardValue.ToString("#.##") + sufixString);
             }
 
             for (int i = 0; i < aggregate.Count; i++)

@@ -166,7 +166,7 @@ namespace BrataRen.CityMerge.UI
 
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -183,7 +183,7 @@ namespace BrataRen.CityMerge.UI
 
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -200,7 +200,7 @@ namespace BrataRen.CityMerge.UI
 
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -254,7 +254,7 @@ namespace BrataRen.CityMerge.UI
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
 
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -270,7 +270,7 @@ namespace BrataRen.CityMerge.UI
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
 
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -286,7 +286,7 @@ namespace BrataRen.CityMerge.UI
 				mergeCityNavController.CheckProgressButtonIndicatorState ();
 
                 dataProvider.EnableRemoveAds();
-                ((IWDataStore)dataStore).SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
+                dataStore.SetBool(Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, true);
 
 				if (OnBetterCratesPurchaseHandler != null)
 				{
@@ -362,12 +362,12 @@ namespace BrataRen.CityMerge.UI
 			IDataStore dataStore = ServiceLocator.Instance.GetService<IDataStore> ();
 			if (dataStore.GetBool (Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, false)) 
 			{
-				((IWDataStore)dataStore).SetBool (Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, false);
+				dataStore.SetBool (Consts.UNLOCK_MORE_MYSTERY_NOTIFICATION, false);
 			}
 
 			if (dataStore.GetBool (Consts.UNLOCK_FASTER_CRATES_NOTIFICATION, false)) 
 			{
-				((IWDataStore)dataStore).SetBool (Consts.UNLOCK_FASTER_CRATES_NOTIFICATION, false);
+				dataStore.SetBool (Consts.UNLOCK_FASTER_CRATES_NOTIFICATION, false);
 			}
 		}
 

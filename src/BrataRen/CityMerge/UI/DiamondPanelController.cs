@@ -96,7 +96,7 @@ namespace BrataRen.CityMerge.UI
 
             if (exchangeHardCurrency > 0)
             {
-                var exchangedSoftCurrency = (float) exchangeHardCurrency*DiamondPrice*currentGoldPerMinuteCurrency;
+                var exchangedSoftCurrency = exchangeHardCurrency*DiamondPrice*currentGoldPerMinuteCurrency;
                 ekSoft = (int) exchangedSoftCurrency;
 
                 var diamondSoftCurrency = _dataProvider.GetPlayerSoftCurrency(WorldType.First) + ekSoft;

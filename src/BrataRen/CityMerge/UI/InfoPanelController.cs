@@ -60,8 +60,8 @@ namespace BrataRen.CityMerge.UI
         {
         }
 
-        public void AddCloseEventHandler(CloseEventHandler closeEventHandlerHandler) {
-            _closeButtonEventHandler = closeEventHandlerHandler;
+        public void AddCloseEventHandler(CloseEventHandler closeEventHandler) {
+            _closeButtonEventHandler = closeEventHandler;
         }
 
         public void OnViewDisappear()

@@ -290,30 +290,30 @@ namespace BrataRen.CityMerge.UI {
 
             BetterCrateType betterCrateType = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").BetterCrateType;
             string spritePath = "Textures/Crate_ui";
-            string spritePath2 = "Textures/Sunset_Crate_ui";
+            string sunsetSpritePath = "Textures/Sunset_Crate_ui";
             switch (betterCrateType)
             {
                 case BetterCrateType.Normal:
                     spritePath = "Textures/Crate_ui";
-                    spritePath2 = "Textures/Sunset_Crate_ui";   
+                    sunsetSpritePath = "Textures/Sunset_Crate_ui";   
                     break;
                 case BetterCrateType.TierTwo:
                     spritePath = "Textures/Crate_lvl2_ui";
-                    spritePath2 = "Textures/Crate_lvl2_ui";  
+                    sunsetSpritePath = "Textures/Crate_lvl2_ui";  
                     break;
                 case BetterCrateType.TierThree:
                     spritePath = "Textures/Crate_lvl3_ui";
-                    spritePath2 = "Textures/Crate_lvl3_ui";  
+                    sunsetSpritePath = "Textures/Crate_lvl3_ui";  
                     break;
                 case BetterCrateType.TierFour:
                     spritePath = "Textures/Crate_lvl4_ui";
-                    spritePath2 = "Textures/Crate_lvl4_ui";  
+                    sunsetSpritePath = "Textures/Crate_lvl4_ui";  
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
             betterCratesImage.sprite = Resources.Load<Sprite>(spritePath);
-            betterSunsetCratesImage.sprite = Resources.Load<Sprite>(spritePath2);
+            betterSunsetCratesImage.sprite = Resources.Load<Sprite>(sunsetSpritePath);
         }
         
         private void OnScreenTapped()
@@ -359,9 +359,9 @@ namespace BrataRen.CityMerge.UI {
             return false;
         }
 
-        public void ButtonAnimation(Button obj, bool enable, float disableXPos = 19f)
+        public void ButtonAnimation(Button button, bool enable, float disableXPos = 19f)
         {
-            var buttonRect = obj.GetComponent<RectTransform>();
+            var buttonRect = button.GetComponent<RectTransform>();
             if (enable)
             {
                 LeanTween.moveX(buttonRect, -60, .2f);
@@ -432,13 +432,13 @@ namespace BrataRen.CityMerge.UI {
                 float movementTime = 1f;
     
                 // move a single point to the icon pos
-                GameObject xpFX = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject(fxName);
-                xpFX.transform.position = targetPosition;
-                xpFX.transform.localScale = (Vector3.one / 8) * Camera.main.orthographicSize;
+                GameObject currencyFX = ServiceLocator.Instance.GetService<PoolProvider>().RequestGameObject(fxName);
+                currencyFX.transform.position = targetPosition;
+                currencyFX.transform.localScale = (Vector3.one / 8) * Camera.main.orthographicSize;
 
-                LeanTween.move(xpFX, icon.transform.position, movementTime).setOnComplete(() =>
+                LeanTween.move(currencyFX, icon.transform.position, movementTime).setOnComplete(() =>
                 {
-                    LeanTween.delayedCall(movementTime, () => xpFX.SetActive(false));
+                    LeanTween.delayedCall(movementTime, () => currencyFX.SetActive(false));
                 });
     
                 // increment the icon at the completion of the animation

@@ -197,9 +197,9 @@ namespace BrataRen.CityMerge.UI
 
         public void RollBox()
         {
-            string rolledBuildingVO = dataProvider.ChooseRandomBuildingFromMysteryBox(buildingEntity.mysteryBox.crateId, previousBuildingId, World.ActiveWorld);
-            previousBuildingId = rolledBuildingVO;
-            Debug.Log("---+++ *" + rolledBuildingVO);
+            string rolledBuildingId = dataProvider.ChooseRandomBuildingFromMysteryBox(buildingEntity.mysteryBox.crateId, previousBuildingId, World.ActiveWorld);
+            previousBuildingId = rolledBuildingId;
+            Debug.Log("---+++ *" + rolledBuildingId);
 
             var normalItems = new List<string>
             {
@@ -218,8 +218,8 @@ namespace BrataRen.CityMerge.UI
 
             if (dataProvider.HasPurchasedTierThreeBetterCratesIncrease()) {
                 //Gift Houses (Lite)
-                if (string.IsNullOrEmpty(rolledBuildingVO) || normalItems.Contains(rolledBuildingVO)) {
-                    rolledBuildingVO = (World.ActiveWorld == WorldType.City) ? BuildingNames.RESIDENTIAL_2 : BuildingNames.SUNSET_RESIDENTIAL_2;
+                if (string.IsNullOrEmpty(rolledBuildingId) || normalItems.Contains(rolledBuildingId)) {
+                    rolledBuildingId = (World.ActiveWorld == WorldType.City) ? BuildingNames.RESIDENTIAL_2 : BuildingNames.SUNSET_RESIDENTIAL_2;
                 }
             }
 
@@ -227,12 +227,12 @@ namespace BrataRen.CityMerge.UI
             if (dataProvider.HasPurchasedTierFourBetterCratesIncrease())
             {
                 //Gift Houses (Pro)
-                if (string.IsNullOrEmpty(rolledBuildingVO) || normalItems.Contains(rolledBuildingVO)) {
-                    rolledBuildingVO = (World.ActiveWorld == WorldType.City) ? BuildingNames.RESIDENTIAL_3 : BuildingNames.SUNSET_RESIDENTIAL_3;
+                if (string.IsNullOrEmpty(rolledBuildingId) || normalItems.Contains(rolledBuildingId)) {
+                    rolledBuildingId = (World.ActiveWorld == WorldType.City) ? BuildingNames.RESIDENTIAL_3 : BuildingNames.SUNSET_RESIDENTIAL_3;
                 }
             }
 
-            building = dataProvider.GetBuildingById(rolledBuildingVO);
+            building = dataProvider.GetBuildingById(rolledBuildingId);
             ShowUIResult();
 
             // track respin

@@ -73,7 +73,7 @@ namespace BrataRen.CityMerge.UI
 
         private  void RemoveTutorial()
         {
-            var db = (IWDataStore) ServiceLocator.Instance.GetService<IDataStore>();
+            var db = ServiceLocator.Instance.GetService<IDataStore>();
             db.SetBool("Stepfff", true);
             db.SetBool("OpenSecondCrate", true);
             

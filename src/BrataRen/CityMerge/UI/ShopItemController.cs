@@ -47,7 +47,7 @@ namespace BrataRen.CityMerge.UI
             if (rewardedButton != null)
                 rewardedButton.onClick.AddListener(OnClickedRewarded);
 
-            bool bactive = World.ActiveWorld == WorldType.First ? true : false;
+            bool bactive = World.ActiveWorld == WorldType.First;
             if (coin != null)
                 coin.SetActive(bactive);
 

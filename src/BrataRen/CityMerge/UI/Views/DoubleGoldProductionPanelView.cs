@@ -18,13 +18,13 @@ namespace BrataRen.CityMerge.UI.Views
 		{
 			analytics = ServiceLocator.Instance.GetService<AnalyticsService>();
 
-			var screenName = "ui";
+			var eventName = "ui";
 			var eventData = new Dictionary<string, string>
 			{
 				{"type", "double_production_pop_up"},
 				{"screen", "double_production_pop_up"}
 			};
-			analytics.TrackEvent(screenName, eventData);
+			analytics.TrackEvent(eventName, eventData);
 		}
 
 		public void BindOnCloseButton(UnityAction callback)
