@@ -45,9 +45,9 @@ public class CurrencyShopPanelHelper {
 			var buildings = world.GetAllBuildingEntities();
 			foreach (var entity in buildings) {
 				if (entity.hasBuilding && entity.building.level < (int)type) {
-					var tierTwoEntity = dataProvider.GetBuildingByTypeAndLevel(entity.building.buildingType, world.Type, (int)type);
+					var upgradedEntity = dataProvider.GetBuildingByTypeAndLevel(entity.building.buildingType, world.Type, (int)type);
 					world.WorldManager.RemoveEntity(entity);
-					world.GridController.PositionEntity(tierTwoEntity, entity.grid.gridPosition.x, entity.grid.gridPosition.y, true);
+					world.GridController.PositionEntity(upgradedEntity, entity.grid.gridPosition.x, entity.grid.gridPosition.y, true);
 					world.WorldManager.DestroyEntity(entity);
 				}
 			}

@@ -44,12 +44,12 @@ namespace BrataRen.CityMerge
 			string appId = (string) Context.GetInstance().GetData(AnalyticsServiceConstants.CONTEXT_NAME, AnalyticsServiceConstants.APPLICATION_ID);
 			// This one store instance is the IDataStore service, the user provider's backend and
 			// ConfigABTestUtil's database, so all three read the same saved data.
-			IDataStore encryptedDB = new MultiBackendDatabase(new PlayerPrefsDB(encrypt: false));
+			IDataStore dataStore = new MultiBackendDatabase(new PlayerPrefsDB(encrypt: false));
 			IUserService userService = new UserProvider();
 			// Read before the provider is given its data store, so it can be compared with the ID
 			// read after boot.
-			string previousUser = ((UserProvider)userService).GetUserID();
-			((UserProvider)userService).RegisterProvider(encryptedDB);
+			string previousUser = userService.GetUserID();
+			((UserProvider)userService).RegisterProvider(dataStore);
 
 			var abTestConfig = new ConfigABTestConfig
 			{
@@ -65,7 +65,7 @@ namespace BrataRen.CityMerge
 			// resolves to the MoPub adapter and IAdProvider to a separate AdService.
 			var serviceProviders = new Dictionary<Type, IProvider>
 			{
-				{ typeof(IDataStore), encryptedDB },
+				{ typeof(IDataStore), dataStore },
 				{ typeof(IUserService), userService },
 				{ typeof(AnalyticsService), GetAnalyticsService() },
 				{ typeof(IAdvertising), InitAdProvider() },
@@ -84,8 +84,8 @@ namespace BrataRen.CityMerge
 
 			isInitialized = true;
 			
-			ConfigABTestUtil.multiBackendDatabase = encryptedDB;
-			abProvider = new ConfigABTestProvider(abTestConfig, userService, encryptedDB, OnABSuccess, OnABFail);
+			ConfigABTestUtil.multiBackendDatabase = dataStore;
+			abProvider = new ConfigABTestProvider(abTestConfig, userService, dataStore, OnABSuccess, OnABFail);
 			
 			// Example: an ID of A before boot and B after sends user_id_sync with source A and
 			// target B; an empty ID or two matching IDs send nothing.

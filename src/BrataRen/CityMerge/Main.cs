@@ -360,7 +360,6 @@ namespace BrataRen.CityMerge
         /// </summary>
         void InitUI()
         {
-            CrateSpawnController crateSpawnController = _worlds[(int)World.ActiveWorld].CrateSpawnController;
             BackgroundSpawnController backgroundSpawnController = _worlds[(int)World.ActiveWorld].BackgroundSpawnController;
 
             shopPanelController = new ShopPanelController(gameDataContext, _worlds);
@@ -487,9 +486,9 @@ namespace BrataRen.CityMerge
                         // absent, so two saved crates raise it by 2. Other buildings are recorded
                         // as unlocked for this world.
                         if (playerBuilding.IsCrate) {
-                            int data = dataProvider.GetSingleData<int>("crate_count", 0);
-                            data++;
-                            dataProvider.OverrideData<int>("crate_count", data);
+                            int crateCount = dataProvider.GetSingleData<int>("crate_count", 0);
+                            crateCount++;
+                            dataProvider.OverrideData<int>("crate_count", crateCount);
                         }
                         else {
                             dataProvider.AddUnlockedBuilding(entity.building.id,foundWorld.Type);

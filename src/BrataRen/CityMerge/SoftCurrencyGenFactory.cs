@@ -40,12 +40,12 @@ namespace BrataRen.CityMerge {
             // level indexes the table directly, so it must be below the table length. Example: a
             // table value of 12.5 with the party running gives 25.
             int level = entitiy.building.level;
-            int isPartyLandSuccess = (entitiy.hasPartyHouse && entitiy.partyHouse.HavingFun) ? 2 : 1;
+            int partyMultiplier = (entitiy.hasPartyHouse && entitiy.partyHouse.HavingFun) ? 2 : 1;
 
             if (worldType == WorldArea.WorldType.First)
-                return softCurrencyGen[level] * isPartyLandSuccess;
+                return softCurrencyGen[level] * partyMultiplier;
             else
-                return softCurrencyGenSecondWorld[level] * isPartyLandSuccess;
+                return softCurrencyGenSecondWorld[level] * partyMultiplier;
         }
     }
 }

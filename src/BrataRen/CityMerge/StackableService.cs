@@ -112,8 +112,8 @@ namespace BrataRen.CityMerge
         public void DecreaseOfflineRemainingTime(float time){
             // Starts from the saved value rather than the in-memory one and clamps at zero: a
             // saved 100 minus 250 offline gives 0.
-            float newSavedValue = database.GetFloat ("remainingTime", 0.0f);
-            float val = newSavedValue - time;
+            float savedValue = database.GetFloat ("remainingTime", 0.0f);
+            float val = savedValue - time;
 
             if(val < 0.0f)
                 val = 0.0f;

@@ -139,8 +139,8 @@ namespace BrataRen.CityMerge
             PlayerData player = dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData", null);
             player.playerBuildings.Clear();
 
-            foreach (PlayerNewWorldData playerData in player.NewWorldData){
-                playerData.Buildings.Clear();
+            foreach (PlayerNewWorldData worldData in player.NewWorldData){
+                worldData.Buildings.Clear();
             }
                 
             foreach(Entity entity in worldEntities){

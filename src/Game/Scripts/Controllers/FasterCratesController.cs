@@ -1,7 +1,5 @@
 using Entitas;
 using BrataRen.CityMerge.Data;
-using BrataRen.Framework.Services;
-using BrataRen.Framework.Services.Database;
 using UnityEngine;
 
 namespace Game.Scripts.Controllers {
@@ -21,7 +19,6 @@ namespace Game.Scripts.Controllers {
 		}
 
 		public void Initialize() {
-			IDataStore database = ServiceLocator.Instance.GetService<IDataStore>();
 			remainingTime = _dataProvider.GetFasterCrateRemainigTime();
 			Debug.Log(" başladı : " + remainingTime);
 

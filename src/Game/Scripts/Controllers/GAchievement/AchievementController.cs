@@ -20,7 +20,7 @@ namespace Game.Scripts.Controllers.GAchievement
 
         public virtual bool Process(double value)
         {
-            if (State == default(AchievementState))
+            if (State == AchievementState.Active)
             {
                 // PROCESS
                 Value += value;

@@ -41,12 +41,12 @@ namespace Game.Scripts.Controllers.GAchievement
             var achievements = _dataProvider.GetSingleData<AchievementList>(DataProvider.ACHIEVEMENTS_PATH).Achievements;
 
             var achievementDatas = _dataProvider.GetSingleData<PlayerData>("Data/defaultPlayerData").Achievements;
-            foreach (var playerData in achievementDatas)
+            foreach (var achievementData in achievementDatas)
             {
                 Controllers.Add(new AchievementController(
-                    achievements.Find(a => a.Id == playerData.Id),
-                    playerData.Value,
-                    playerData.State));
+                    achievements.Find(a => a.Id == achievementData.Id),
+                    achievementData.Value,
+                    achievementData.State));
             }
 
             if (Controllers.Count == 0) // Player first log in.
